@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Application.Commands;
+using Application.Interfaces;
+using Application.Models.Collections;
+using AutoMapper;
+using MediatR;
+
+namespace Application.Handlers.CommandHandlers
+{
+    public class ExternalPaymentNotificationCommandHandler : Wrappers.IHandlerWrapper<ExternalPaymentNotificationCommand, CollectionReportOutput>,
+        IRequestHandler<ExternalPaymentNotificationCommand, Wrappers.Response<CollectionReportOutput>>
+    {
+        private readonly IMapper _mapper;
+        private readonly IEntityManager _entityManager;
+
+        public ExternalPaymentNotificationCommandHandler(IEntityManager entityManager, IMapper mapper)
+        {
+            _mapper = mapper;
+            _entityManager = entityManager;
+        }
+
+        public async Task<Wrappers.Response<CollectionReportOutput>> Handle(ExternalPaymentNotificationCommand request, CancellationToken cancellationToken)
+        {
+
+            // The first argument is null because this path sends the external command form; the
+            // plain notification handler passes the other form instead.
+            var postNotificationResponse = await _entityManager.ExternalPaymentNotificationAsync(null, request, cancellationToken);
+            // Alias of the same object, so setting ResponseObject on it is what gets returned
+            // below.
+            var response = postNotificationResponse;
+
+            // When the entity manager returns no per-item results, one is built for each input
+            // reference, all carrying the same overall status code and message.
+            if (postNotificationResponse.ResponseObject == null)
+            {
+                postNotificationResponse.ResponseObject = new CollectionReportOutput
+                {
+                    MerchantCode = request.CollectionReportInputDetails.MerchantCode,
+                    CollectionReports = request.CollectionReportInputDetails.CollectionReports.Select(x => new CollectionReportResponse
+                    {
+                        PaymentRefNumber = x.PaymentRefNumber,
+                        StatusCode = response.StatusCode,
+                        StatusMessage = response.StatusMessage
+
+                    }).ToList()
+                };
+
+            }
+
+            // On failure the caller still gets an acknowledgement message; the real outcome is in
+            // the per-item status details.
+            if (!response.Status)
+            {
+                return new Wrappers.Response<CollectionReportOutput>(response.ResponseObject, response.Status, $"Transaction received successfully. Kindly review status details.");
+            }
+
+            return new Wrappers.Response<CollectionReportOutput>(response.ResponseObject, response.Status, response.StatusMessage);
+        }
+    }
+}

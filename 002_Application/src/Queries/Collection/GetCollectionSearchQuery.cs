@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using Application.Dtos;
+using Application.Wrappers;
+
+namespace Application.Queries.Collection;
+
+public class GetCollectionSearchQuery : IRequestWrapper<List<CollectionSearchResponseDto>>
+{
+    public DateTime StartDate { get; set; }
+    public DateTime EndDate { get; set; }
+    public string PayerName { get; set; }
+    public List<string> RevenueCodes { get; set; }
+}

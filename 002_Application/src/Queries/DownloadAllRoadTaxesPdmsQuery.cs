@@ -1,0 +1,12 @@
+using Application.Dtos;
+using Application.Wrappers;
+
+namespace Application.Queries;
+
+/// <summary>
+/// When IncludeBackLog is true, earlier backlog records are requested as well.
+/// </summary>
+public class DownloadAllRoadTaxesPdmsQuery: IRequestWrapper<PDMSRoadTaxesReport>
+{
+    public bool IncludeBackLog { get; set; }
+}
