@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Application
 {
@@ -75,6 +76,10 @@ namespace Application
         /// <summary>
         /// Data is always default on failure. The list of errors is optional and may stay null.
         /// </summary>
+        public static Task<Response<T>> SuccessAsync(T data, string message = "Success") => Task.FromResult(Success(data, message));
+
+        public static Task<Response<T>> FailAsync(string message) => Task.FromResult(Fail(message));
+
         public static Response<T> Fail( string message, int statusCode = 400,List<string> errors = null)
         {
             return new Response<T>

@@ -1,4 +1,5 @@
 using Application.Interfaces;
+using Application.Interfaces.Webhook;
 using Application.LogsCleanUp;
 using Infrastructure.Persistence.Contexts;
 using Infrastructure.Persistence.Extention;

@@ -300,5 +300,25 @@ namespace Domain.Entities
 
     public PaymentModificationType PaymentModificationType { get; set; }
 
+    [MaxLength(50)]
+    public string source { get; set; }
+
+    [MaxLength(100)]
+    public string PaymentRefBatch { get; set; }
+
+    [MaxLength(100)]
+    public string DBT { get; set; }
+
+    [MaxLength(500)]
+    public string InstantConfirmationToken { get; set; }
+
+    public decimal? RevenueBalance { get; set; }
+
+    /// <summary>
+    /// The payment's normalisation row, keyed by the same PaymentRefNumber; null until the payment
+    /// is normalised.
+    /// </summary>
+    public virtual CollectionReportNormalisation Normalisation { get; set; }
+
   }
 }

@@ -50,5 +50,7 @@ namespace Domain.Entities
         /// Null is kept apart from false.
         /// </summary>
         public Boolean? UseForNotification { get; set; }
+        public bool IsRestricted { get; set; }
+        public int RestrictionType { get; set; }
     }
 }

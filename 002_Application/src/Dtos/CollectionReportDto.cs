@@ -61,6 +61,26 @@ namespace Application.Dtos
         public string TelephoneNumber { get; set; }
 
         public string DepositSlipNumber { get; set; }
+        public string CollectionReportId { get; set; }
+        public string MerchantCode { get; set; }
+        public string ColProviderCode { get; set; }
+        public string BankCode { get; set; }
+        public string BranchCode { get; set; }
+        public string AssessmentNo { get; set; }
+        public string ControlNumber { get; set; }
+        public string CurrencyCode { get; set; }
+        public string IcmaReceipt { get; set; }
+        public DateTime? IcmaReceiptDate { get; set; }
+        public string PaymentPeriod { get; set; }
+        public string PayerIdentificationId { get; set; }
+        public string ChequeNumber { get; set; }
+        public string PaymentMethodCode { get; set; }
+        public string PaymentValueStatusCode { get; set; }
+        public string PlatformCode { get; set; }
+        public DateTime? ReceiptDate { get; set; }
+        public string TransactionReference { get; set; }
+        public bool IsPushedToPlatformOwner { get; set; }
+        public string Status { get; set; }
 
 
     }

@@ -1,4 +1,3 @@
-using Application.Dtos.Utilities;
 using System.ComponentModel.DataAnnotations;
 
 namespace Application.Dtos

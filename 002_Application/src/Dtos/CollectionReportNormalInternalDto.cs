@@ -1,4 +1,3 @@
-using Application.Dtos.Utilities;
 using Domain.Entities;
 using Microsoft.AspNetCore.Http;
 

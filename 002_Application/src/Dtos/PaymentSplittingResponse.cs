@@ -19,5 +19,10 @@ namespace Application.Dtos
     {
         public string SplitedPaymentRefNumber { get; set; }
         public decimal? SplitedAmount { get; set; }
+        public string PayerName { get; set; }
+        public string PayerUtin { get; set; }
+        public string PayerAddress { get; set; }
+        public string SplittedReceiptNo { get; set; }
+        public string SplittedIcmaReceipt { get; set; }
     }
 }

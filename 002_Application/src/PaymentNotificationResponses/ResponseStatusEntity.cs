@@ -1,4 +1,5 @@
 using Application.Enums;
+using Application.Models.Collections;
 
 namespace Application.PaymentNotificationResponses
 {
@@ -9,6 +10,8 @@ namespace Application.PaymentNotificationResponses
     {
         public ErrorCodeEnum ErrorCodeEnum { get; set; }
         public string PaymentRefNumber { get; set; }
+        public List<TPrimary> EntityResult { get; set; }
+        public CollectionReportOutput PaymentNotificationResponse { get; set; }
 
     }
 
@@ -17,6 +20,8 @@ namespace Application.PaymentNotificationResponses
     /// </summary>
     public class ResponseStatusEntity: ResponseStatusEntity<string>
     {
+        public int DbResult { get; set; }
+        public ResponseCodeEnum ResponseStatus { get; set; }
 
     }
 }

@@ -14,6 +14,9 @@ namespace Application.Queries
         public string PaymentRefNo { get; set; }
 
         public string MerchantCode { get; set; }
+        public string BankCode { get; set; }
+        public DateTimeOffset? FromDate { get; set; }
+        public DateTimeOffset? ToDate { get; set; }
 
     }
 }

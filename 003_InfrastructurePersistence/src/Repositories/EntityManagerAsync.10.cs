@@ -2,17 +2,14 @@ using Application;
 using Application.Commands;
 using Application.Dtos;
 using Application.Enums;
-using Application.Extensions;
 using Application.Interfaces;
 using Application.Models.Collections;
-using Application.Models.CollectionsIntegration;
 using Application.PaymentNotificationResponses;
 using Application.Queries;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Domain.Entities;
 using Infrastructure.Persistence.Contexts;
-using Infrastructure.Persistence.Extensions;
 using Infrastructure.Shared.Helpers;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
@@ -22,7 +19,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using static Infrastructure.Persistence.Extensions.EntityMangerExtensions;
+using static Infrastructure.Persistence.Repositories.EntityMangerExtensions;
 
 namespace Infrastructure.Persistence.Repositories
 {
@@ -624,7 +621,7 @@ namespace Infrastructure.Persistence.Repositories
 
             try
             {
-                string searchValue = request.SearchValue;
+                string searchValue = request.PaymentRefNo;
                 string bankCode = request.BankCode;
                 DateTimeOffset? fromDate = request.FromDate;
                 DateTimeOffset? toDate = request.ToDate;
@@ -654,11 +651,10 @@ namespace Infrastructure.Persistence.Repositories
 
                 else
                 {
-                    // Amount and the id are turned into strings. Amount uses the current culture's
-                    // decimal format.
+                    // The id is turned into a string.
                     var results = collectionReports.Select(c => new CollectionReportDto
                     {
-                        CollectionReportId = c.CollectionReportId.ToString(),
+                        CollectionReportId = c.PaymentId.ToString(),
                         AgencyCode = c.AgencyCode,
                         AgencyName = c.AgencyName,
                         BankCode = c.BankCode,
@@ -666,7 +662,7 @@ namespace Infrastructure.Persistence.Repositories
                         BranchCode = c.BranchCode,
                         BranchName = c.BranchName,
                         AssessmentNo = c.AssessmentNo,
-                        Amount = c.Amount.ToString(),
+                        Amount = c.Amount,
                         ColProviderCode = c.ColProviderCode,
                         ChannelCode = c.ChannelCode,
                         ControlNumber = c.ControlNumber,

@@ -1,8 +1,6 @@
 using Application;
 using Application.Commands;
 using Application.Dtos;
-using Application.Filters;
-using Application.Helpers;
 using Application.Interfaces;
 using Application.Queries;
 using AutoMapper;
@@ -18,10 +16,7 @@ using Microsoft.Extensions.Logging;
 using System.Data;
 using System.Globalization;
 using System.Linq;
-using static Infrastructure.Persistence.Repositories.MdaSubMdaSqlBuilder;
-using Application.Dtos.Filters;
 using Microsoft.Extensions.Options;
-using Application.Constants;
 using System.Net.Http;
 using System.Text.Json;
 
@@ -51,8 +46,8 @@ namespace Infrastructure.Persistence.Repositories
 
             long? paymentTotalCount = 0;
             
-            var collectionReports = await _dapper.GetAllAsync<CollectionReport>(query, parameters, commandType: CommandType.Text, withNoLockOption: _appSettings.DefaultConnection).ConfigureAwait(false);
-            var collectionReportsSplitted = await _dapper.GetAllAsync<CollectionReport>(querySplitted, parameters, commandType: CommandType.Text, withNoLockOption: _appSettings.DefaultConnection).ConfigureAwait(false);
+            var collectionReports = await _dapper.GetAllAsync<CollectionReport>(query, parameters, commandType: CommandType.Text, connectionString: _appSettings.DefaultConnection).ConfigureAwait(false);
+            var collectionReportsSplitted = await _dapper.GetAllAsync<CollectionReport>(querySplitted, parameters, commandType: CommandType.Text, connectionString: _appSettings.DefaultConnection).ConfigureAwait(false);
 
             // Union removes duplicates by equality. Unless CollectionReport overrides equality,
             // separately fetched rows are all distinct objects, so overlapping rows from the two
@@ -136,9 +131,9 @@ namespace Infrastructure.Persistence.Repositories
             long? recordTotalCount = 0;
             // This count is only reported once at least one undownloaded record exists; otherwise
             // TotalCount stays 0.
-            int recordCount = await _dapper.QuerySingleAsync<int>(totalRecordsQuery, null, commandType: CommandType.Text, withNoLockOption: _appSettings.DefaultConnection).ConfigureAwait(false);
+            int recordCount = await _dapper.QuerySingleAsync<int>(totalRecordsQuery, null, commandType: CommandType.Text, connectionString: _appSettings.DefaultConnection).ConfigureAwait(false);
            
-            var recordsLists = await _dapper.GetAllAsync<RoadTaxesRecord>(query, null, commandType: CommandType.Text, withNoLockOption: _appSettings.DefaultConnection).ConfigureAwait(false);
+            var recordsLists = await _dapper.GetAllAsync<RoadTaxesRecord>(query, null, commandType: CommandType.Text, connectionString: _appSettings.DefaultConnection).ConfigureAwait(false);
             if (!recordsLists.Any())
             {
                 roadTaxesReport = new PDMSRoadTaxesReport()
@@ -224,7 +219,7 @@ namespace Infrastructure.Persistence.Repositories
                 }
 
 
-                var recordsLists_ = await _dapper.GetAllAsync<RoadTaxesTransactionDetails>(query_, parameters, commandType: CommandType.Text, withNoLockOption: _appSettings.DefaultConnection).ConfigureAwait(false);
+                var recordsLists_ = await _dapper.GetAllAsync<RoadTaxesTransactionDetails>(query_, parameters, commandType: CommandType.Text, connectionString: _appSettings.DefaultConnection).ConfigureAwait(false);
                 var response_01 = new List<RoadTaxesTransactionsDetailDto>(recordsLists_.Count);
                 if (recordsLists_.Any())
                 {
@@ -289,7 +284,7 @@ namespace Infrastructure.Persistence.Repositories
                 parameters.Add("@MerchantCode", request.MerchantCode.Trim());
                 parameters.Add("@PlatformCode", request.PlatformCode.Trim());
 
-                var records = await _dapper.GetAllAsync<GetPaymentAutomaticForCMBSDto>(procedure, parameters, commandType: CommandType.StoredProcedure, withNoLockOption: _appSettings.DefaultConnection).ConfigureAwait(false);
+                var records = await _dapper.GetAllAsync<GetPaymentAutomaticForCMBSDto>(procedure, parameters, commandType: CommandType.StoredProcedure, connectionString: _appSettings.DefaultConnection).ConfigureAwait(false);
                 
                 if(records.Count == 0)
                 {
@@ -345,9 +340,9 @@ namespace Infrastructure.Persistence.Repositories
             PDMSRoadTaxesDetailsReport roadTaxesReport = new();
 
             long? recordTotalCount = 0;
-            int recordCount = await _dapper.QuerySingleAsync<int>(totalRecordsQuery, null, commandType: CommandType.Text, withNoLockOption: _appSettings.DefaultConnection).ConfigureAwait(false);
+            int recordCount = await _dapper.QuerySingleAsync<int>(totalRecordsQuery, null, commandType: CommandType.Text, connectionString: _appSettings.DefaultConnection).ConfigureAwait(false);
 
-            var recordsLists = await _dapper.GetAllAsync<RoadTaxesTransactionDetails>(query, null, commandType: CommandType.Text, withNoLockOption: _appSettings.DefaultConnection).ConfigureAwait(false);
+            var recordsLists = await _dapper.GetAllAsync<RoadTaxesTransactionDetails>(query, null, commandType: CommandType.Text, connectionString: _appSettings.DefaultConnection).ConfigureAwait(false);
             if (!recordsLists.Any())
             {
                 roadTaxesReport = new PDMSRoadTaxesDetailsReport()

@@ -1,27 +1,17 @@
 using Application;
-using Application.CollectionReportNotificationService.Contracts;
-using Application.CollectionReportNotificationService.Models;
 using Application.Commands;
-using Application.Constants;
 using Application.Dtos;
 using Application.Enums;
-using Application.Enums.Payer;
-using Application.Extensions;
 using Application.Interfaces;
 using Application.Models.Collections;
-using Application.Models.RevenueCore;
 using Application.PaymentNotificationResponses;
-using Application.PaymentNotificationResponses.RevenueCore;
 using Application.Queries;
 using AutoMapper.Features;
 using Dapper;
 using Domain.Entities;
-using Domain.Entities.Assessment;
-using Domain.Entities.Assessment.TaxPayer;
 using Infrastructure.Persistence.Contexts;
 using Infrastructure.Shared.DapperHelper;
 using Infrastructure.Shared.Helpers;
-using Infrastructure.Shared.RemittanceResponseService;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion.Internal;
@@ -363,128 +353,7 @@ namespace Infrastructure.Persistence.Repositories
                 .FirstOrDefaultAsync(cancellationToken);
         }
 
-        /// <summary>
-        /// Builds the agency code, optionally checks it against the common database, then inserts
-        /// the agency. Save errors come back as a failed response instead of being thrown.
-        /// </summary>
-        public async Task<Response<string>> CreateAgency(CreateAgencyCommand request, CancellationToken cancellationToken)
-        {
-            // The code is derived before validation so that the common-database check and the
-            // insert use the same value.
-            string agencyCode = CodeGenerator(request.AgencyName, request.PlatformCode);
 
-            //Validate Agency against .Net Common Database Record
-            if (_appSettings.CommonDatabaseActive == "true")
-            {
-                var queryParam = new
-                {
-                    AgencyName = request.AgencyName,
-                    AgencyCode = agencyCode
-                };
-
-                var verifyAgency = await _dapper.ExecuteCommonFunctionAsync<AgencyResponseQueryDto>("[Common].[ValidateAgency]", param: queryParam, commandType: CommandType.StoredProcedure, _appSettings.DefaultConnection);
-
-                // A failed external check returns at once with that system's message, and nothing
-                // is added to the context.
-                if (verifyAgency.IsSuccessful == false)
-                {
-                    return new Response<string>
-                    {
-                        Message = verifyAgency.Message,
-                        Succeeded = verifyAgency.IsSuccessful,
-                        Data = string.Empty
-                    };
-                }
-            }
-
-            var agency = new Agency
-            {
-                AgencyCode = agencyCode.Trim(),
-                AgencyName = request.AgencyName.Trim(),
-                IsAuthorizePay = request.IsAuthorizePay,
-                PlatformCode = request.PlatformCode.Trim()
-            };
-
-            try
-            {
-                _context.Agency.Add(agency);
-                await _context.SaveChangeAsync(cancellationToken);
-                return new Response<string>
-                {
-                    Message = "Agency registered successfully",
-                    Succeeded = true,
-                    Data = agency.AgencyCode
-                };
-            }
-            catch (Exception ex)
-            {
-                return new Response<string> { Message = $"An error occurred while creating the Agency{ex.Message}", Succeeded = false, Data = string.Empty };
-            }
-        }
-
-        /// <summary>
-        /// Registers a revenue item. When the common database is active, the validation stored
-        /// procedure is given the code and may also insert the item there.
-        /// </summary>
-        public async Task<Response<RevenueResponseDto>> CreateRevenue(CreateRevenueCommand request, CancellationToken cancellationToken)
-        {
-            string revenueCode = string.Empty;
-            // A ManuallyGenerate value below 1 asks SQL Server for a code. Otherwise revenueCode
-            // stays empty for the validation call.
-            if (request.ManuallyGenerate < 1) //Generate from SQl Server Code
-            {
-                // A null from the generator becomes an empty string.
-                revenueCode = await GenerateRevenueCode(request.AgencyCode.Trim(), cancellationToken) ?? string.Empty;
-            }
-
-            //Validate Agency against .Net Common Database Record
-            if (_appSettings.CommonDatabaseActive == "true")
-            {
-                var queryParam = new
-                {
-                    RevenueName = request.RevenueName,
-                    RevenueCode = revenueCode,
-                    AgencyCode = request.AgencyCode
-                };
-
-                var verifyAgency = await _dapper.ExecuteCommonFunctionAsync<RevenueResponseQueryDto>("[Common].[ValidateAndInsertRevenue]", param: queryParam, commandType: CommandType.StoredProcedure, _appSettings.DefaultConnection);
-
-                if (verifyAgency.IsSuccessful == false)
-                {
-                    return new Response<RevenueResponseDto>
-                    {
-                        Message = verifyAgency.Message,
-                        Succeeded = verifyAgency.IsSuccessful,
-                        Data = new RevenueResponseDto { RevenueCode = request.RevenueCode, AgencyCode = request.AgencyCode }
-                    };
-                }
-            }
-
-            var revenue = new Revenue
-            {
-                AgencyCode = request.AgencyCode.Trim(),
-                RevenueCode = request.RevenueCode.Trim(),
-                RevenueName = request.RevenueName.Trim(),
-                Amount = request.Amount
-            };
-
-            try
-            {
-                _context.Revenue.Add(revenue);
-                await _context.SaveChangeAsync(cancellationToken);
-
-                return new Response<RevenueResponseDto>
-                {
-                    Message = "Revenue registered successfully",
-                    Succeeded = true,
-                    Data = new RevenueResponseDto { RevenueCode = revenue.RevenueCode, AgencyCode = revenue.AgencyCode }
-                };
-            }
-            catch (Exception ex)
-            {
-                return new Response<RevenueResponseDto> { Message = $"An error occurred while creating the Revenue{ex.Message}", Succeeded = false, Data = null };
-            }
-        }
         /// <summary>
         /// Reassigns payments to the taxpayer given in each item. Any item already normalised
         /// rejects the whole batch, so there are no partial reassignments.
@@ -574,7 +443,7 @@ namespace Infrastructure.Persistence.Repositories
             {
                 var queryParam = new
                 {
-                    PaymentRefNumber = request.RefNumber
+                    PaymentRefNumber = request.PaymentRefNo
                 };
 
                 return await QueryPaymentByRefNumberAsync(queryParam);

@@ -1,9 +1,5 @@
 using Application;
 using Application.Commands;
-using Application.Constants;
-using Application.DataAccess.Interfaces;
-using Application.DataAccess.Models;
-using Application.DataAccess.Models.PrimaTaxes;
 using Application.Dtos;
 using Application.Dtos.Enums;
 using Application.Enums;
@@ -12,20 +8,13 @@ using Application.Interfaces;
 using Application.Models;
 using Application.Models.AutoRegPaymentNotification;
 using Application.Models.Collections;
-using Application.Models.SwitchResponses;
 using Application.PaymentNotificationResponses;
 using AutoMapper;
-using DateIssueModel = Application.Models.Collections.DateIssueModel;
-using DocumentDetailsModel = Application.Models.Collections.DocumentDetailsModel;
-using DomainExceptions = Domain.Exceptions;
 
 
 using Domain.Entities;
 
-using Infrastructure.Persistence.DatabaseContext;
-using Infrastructure.Persistence.Repositories.StoreProcedures;
 using Infrastructure.Shared.Helpers;
-using Infrastructure.Shared.Settings;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
@@ -157,141 +146,16 @@ namespace Infrastructure.Persistence.Repositories
             }
             return response;
         }
-        /// <summary>
-        /// Creates a revenue head under an agency. Revenue names must be unique within the agency.
-        /// Codes are either derived from the agency code or taken from the request.
-        /// </summary>
-        public async Task<Response<RevenueResponseDto>> CreateRevenue(CreateRevenueCommand request, CancellationToken cancellationToken)
-        {
-            var response = new Response<RevenueResponseDto>();
-            try
-            {
-                // Name uniqueness is scoped to the selected agency, so the same name may exist
-                // under other agencies.
-                var isExist = await _context.CollectionRevenues.AsNoTracking()
-                                            .AnyAsync(x => x.RevenueName == request.RevenueName && x.AgencyId == request.AgencyId,
-                                                      cancellationToken: cancellationToken);
-
-                if (isExist)
-                {
-                    response.Message = "This Revenue name already exist for this selected agency";
-                    response.Succeeded = false;
-                    return response;
-                }
-
-                var obj = new CollectionRevenue
-                {
-                    IsForceDebit = request.IsForceDebit,
-                    IsNotTaxRevenue = request.IsNotTaxRevenue,
-                    DefaultAmount = request.DefaultAmount,
-                    RevenueName = request.RevenueName,
-                    AgencyId = request.AgencyId,
-                    CreatedDate = DateTime.Now,
-                };
-
-                if (request.Mode.ToString() == AgencyRevenueCreationModeEnum.Traditional.ToString())
-                {
-                    var fetchAgencyCode = await _context.CollectionAgencys.Where(x => x.AgencyId == request.AgencyId)
-                                .Select(x => x.AgencyCode).FirstOrDefaultAsync(cancellationToken: cancellationToken);
-
-                    // Only this agency's revenues are searched, so numbering is per agency.
-                    var previousId = await _context.CollectionRevenues.Where(x => x.AgencyId == request.AgencyId)
-                                         .OrderByDescending(x => x.RevenueId)
-                                         .Select(x => new { x.RevenueCode, x.RevenueId })
-                                         .FirstOrDefaultAsync(cancellationToken); // Fetch the single latest entity
-
-                    decimal newCode = 0;
-                    string checkIfEmpty = previousId?.RevenueCode;
-                    var requestCode = false;
-                    if (previousId != null)
-                    {
-                        // Walks back through this agency's revenues by RevenueId until a code
-                        // parses as a decimal. If none parses, the loop stops with newCode left at
-                        // 0.
-                        while (true)
-                        {
-                            if (decimal.TryParse(checkIfEmpty, out newCode))
-                            {
-                                newCode++;
-                                requestCode = true;
-
-                                break;
-                            }
-                            else
-                            {
-                                previousId = _context.CollectionRevenues.Where(x => x.AgencyId == request.AgencyId)
-                                             .OrderByDescending(x => x.RevenueId)
-                                             .Select(x => new { x.RevenueCode, x.RevenueId }).Where(x => x.RevenueId < previousId.RevenueId)
-                                             .FirstOrDefault(); // Fetch the single latest entity
-                                if (previousId == null)
-                                {
-                                    break;
-                                }
-                                checkIfEmpty = previousId.RevenueCode;
-                            }
-                        }
-                    }
-
-                    // The new code is the agency code with the number appended as text. For
-                    // example, agency code "20" and last revenue code "2005" give 2006, so the
-                    // result is "202006". With no earlier revenue the result is "200".
-                    obj.RevenueCode = fetchAgencyCode + newCode;
-                }
-                else
-                {
-                    // In this mode the revenue code must be supplied and must not already exist
-                    // for the same agency.
-                    if (string.IsNullOrEmpty(request.RevenueCode))
-                    {
-                        response.Message = "Kindly provide an agency code for this mode";
-                        response.Succeeded = false;
-                        return response;
-                    }
-
-                    var checkRevenueCode = await _context.CollectionRevenues
-                                                .FirstOrDefaultAsync(x => x.RevenueCode == request.RevenueCode && x.AgencyId == request.AgencyId,
-                                                                     cancellationToken);
-                    if (checkRevenueCode != null)
-                    {
-                        response.Message = "This Revenue code already exist for the selected agency, kindly try another one";
-                        response.Succeeded = false;
-                        return response;
-                    }
-                    obj.RevenueCode = request.RevenueCode;
-                }
-
-                await _context.CollectionRevenues.AddAsync(obj, cancellationToken);
-
-                if (await _context.SaveChangeAsync(cancellationToken) > 0)
-                {
-                    response.Message = "Revenue Created Successfully";
-                    response.Succeeded = true;
-                }
-                else
-                {
-                    response.Message = "Agency Revenue was not created";
-                    response.Succeeded = false;
-                }
-            }
-            catch (Exception ex)
-            {
-                _logger.LogCritical(ex.Message, "An error has occurred on EntityManagerAsync , Delete Agency");
-                response.Message = "An error occurred while deleting the agency revenue";
-                response.Succeeded = false;
-                response.Data = null;
-            }
-            return response;
-        }
 
         /// <summary>
         /// Records a payment split and sets each referenced collection report's amount to its split
         /// share. The split record and the amount changes are saved together in one SaveChangeAsync
         /// call.
         /// </summary>
-        public async Task<GalriNoResponse<string>> ProcessSplitting(PaymentSplittingCommand request,
+        public async Task<GalriNoResponseStatusEntity<string>> ProcessSplitting(PaymentSplittingCommand request,
             CancellationToken cancellationToken)
         {
-            var response = new GalriNoResponse<string>();
+            var response = new GalriNoResponseStatusEntity<string>();
             try
             {
                 // The incoming payment date is overwritten with the server's local time before
@@ -304,15 +168,15 @@ namespace Infrastructure.Persistence.Repositories
                 {
                     // Split lines whose PaymentRefNumber has no matching report are skipped
                     // without an error.
-                    var findPayment = await _context.collectionReports
+                    var findPayment = await _context.CollectionReports
                         .FirstOrDefaultAsync(x => x.PaymentRefNumber == split.PaymentRefNumber);
                     if (findPayment != null)
                     {
                         // The tracked report is removed and added again with the split amount
                         // applied.
-                        _context.collectionReports.Remove(findPayment);
+                        _context.CollectionReports.Remove(findPayment);
                         findPayment.Amount = split.Amount;
-                        _context.collectionReports.Add(findPayment);
+                        _context.CollectionReports.Add(findPayment);
                     }
                 }
 
@@ -351,7 +215,7 @@ namespace Infrastructure.Persistence.Repositories
 
             // The filter reads validationFailedResponses while the loop runs. A later item whose
             // PaymentRefNumber matches an earlier failure is therefore skipped.
-            foreach (var x in input.CollectionReportsRequest.Where(x =>
+            foreach (var x in input.CollectionReports.Where(x =>
                          !validationFailedResponses.Select(y => y.PaymentRefNumber).Contains(x.PaymentRefNumber)))
             {
                 var result =
@@ -370,7 +234,7 @@ namespace Infrastructure.Persistence.Repositories
             }
 
 
-            foreach (var x in input.CollectionReportsRequest.Where(x =>
+            foreach (var x in input.CollectionReports.Where(x =>
                          !validationFailedResponses.Select(y => y.PaymentRefNumber).Contains(x.PaymentRefNumber)))
             {
                 var errorDetails = _appSettings.CommonResponses.FirstOrDefault(x =>
@@ -379,7 +243,7 @@ namespace Infrastructure.Persistence.Repositories
 
                 // A receipt number or payment reference already stored rejects the whole request.
                 // Both cases report DuplicateReceiptErrorCode.
-                var findReceiptFromDb = await _context.collectionReports.Where(s => s.ReceiptNo == x.ReceiptNo)
+                var findReceiptFromDb = await _context.CollectionReports.Where(s => s.ReceiptNo == x.ReceiptNo)
                     .FirstOrDefaultAsync();
                 if (findReceiptFromDb != null)
                 {
@@ -392,7 +256,7 @@ namespace Infrastructure.Persistence.Repositories
                     };
                 }
 
-                var dupPaymentFromDb = await _context.collectionReports.Where(s => s.PaymentRefNumber == x.PaymentRefNumber).FirstOrDefaultAsync();
+                var dupPaymentFromDb = await _context.CollectionReports.Where(s => s.PaymentRefNumber == x.PaymentRefNumber).FirstOrDefaultAsync();
                 if (dupPaymentFromDb != null)
                 {
                     return new ResponseStatusEntity<CollectionReport>
@@ -425,7 +289,7 @@ namespace Infrastructure.Persistence.Repositories
                     MerchantCode = _appSettings.MerchantCode,
                     PaymentRefBatch = input.ExternalLoggingId,
                     PaymentRefNumberAttached = String.Join("|", _mapper.Map<List<Domain.Entities.CollectionReport>>(
-                        input.CollectionReportsRequest).Select(x => x.PaymentRefNumber).ToList())
+                        input.CollectionReports).Select(x => x.PaymentRefNumber).ToList())
                 });
                 await _context.SaveChangeAsync(cancellationToken);
             }
@@ -433,7 +297,7 @@ namespace Infrastructure.Persistence.Repositories
             var collectionReports = new List<CollectionReport>();
             var responses = new List<CollectionReportResponse>();
             var validationRestrictionLogRequests = new List<CollectionRestrictionValidationLogDto>();
-            foreach (var item in input.CollectionReportsRequest
+            foreach (var item in input.CollectionReports
                          .Where(x => !validationFailedResponses.Select(y => y.PaymentRefNumber)
                              .Contains(x.PaymentRefNumber)))
             {
@@ -503,7 +367,7 @@ namespace Infrastructure.Persistence.Repositories
 
             // Restriction logs for all items are saved before the withholding-tax items are
             // dropped, so every item is logged.
-            _context.collectionRestrictionValidationLogs.AddRange(
+            _context.CollectionRestrictionValidationLogs.AddRange(
                 _mapper.Map<List<CollectionRestrictionValidationLog>>(validationRestrictionLogRequests));
             await _context.SaveChangeAsync(cancellationToken);
             // Items flagged as withholding tax are left out of the stored reports and out of
@@ -511,7 +375,7 @@ namespace Infrastructure.Persistence.Repositories
             collectionReports.RemoveAll(ar =>
                 responses.Any(a => a.PaymentRefNumber == ar.PaymentRefNumber && a.IsWithHoldingTax == true));
 
-            _context.collectionReports.AddRange(collectionReports);
+            _context.CollectionReports.AddRange(collectionReports);
             // DbResult holds the number of rows written by this final save only.
             response.DbResult = await _context.SaveChangeAsync(cancellationToken);
 
@@ -520,7 +384,7 @@ namespace Infrastructure.Persistence.Repositories
             {
                 StatusCode = response.StatusCode,
                 StatusMessage = response.StatusMessage,
-                PaymentNotificationResponse = new CollectionReportOutput { responses = responses },
+                PaymentNotificationResponse = new CollectionReportOutput { CollectionReports = responses },
                 EntityResult = collectionReports,
             };
         }

@@ -1,8 +1,6 @@
 using Application;
 using Application.Dtos;
-using Application.Dtos.Reporting;
 using Application.Interfaces;
-using Application.Interfaces.Files;
 using Application.Queries;
 using Application.Queries.Collection;
 using Domain.Entities;
@@ -48,7 +46,7 @@ namespace Infrastructure.Persistence.Repositories
 
 
         #region--Read Collection Bank--
-        public async Task<Response<List<CollectionBankDto>>> ReadCollectionBanksAsync(CancellationToken cancellationToken)
+        public async Task<Response<List<CollectionBankDto>>> GetAllIGRBanks(GetAllIGRBanksQuery request, CancellationToken cancellationToken)
         {
             var collectionBanks = new List<CollectionBankDto>();
             var response = new Response<List<CollectionBankDto>>();
@@ -83,7 +81,7 @@ namespace Infrastructure.Persistence.Repositories
 
 
         #region--Read Collection Bank with branch--
-        public async Task<Response<List<CollectionBankAndBranchDto>>> ReadCollectionBanksAndBranchAsync(CancellationToken cancellationToken)
+        public async Task<Response<List<CollectionBankAndBranchDto>>> GetAllIGRBanksAndBranches(GetAllIGRBanksAndBranchesQuery request, CancellationToken cancellationToken)
         {
             var collectionBanks = new List<CollectionBankAndBranchDto>();
             var response = new Response<List<CollectionBankAndBranchDto>>();

@@ -11,7 +11,6 @@ using Infrastructure.Shared.Helpers;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Domain.Entities;
-using Domain.Enums;
 
 namespace Infrastructure.Persistence.Repositories
 {
@@ -22,7 +21,7 @@ namespace Infrastructure.Persistence.Repositories
         /// collection reports only when no road tax record matches. Failures come back as Succeeded
         /// = false with a message; exceptions are never rethrown.
         /// </summary>
-        public async Task<Response<RoadTaxesPaymentNotificationOnDemand>> GetRoadTaxesPaymentNotificationOnDemandAsync(string customerId, CancellationToken cancellationToken)
+        public async Task<Response<RoadTaxesPaymentNotificationOnDemand>> GetRoadTaxesPaymentDetailsBycustomerId(string customerId, CancellationToken cancellationToken)
         {
             var response = new Response<RoadTaxesPaymentNotificationOnDemand>();
             RoadTaxesPaymentNotificationOnDemand notification;

@@ -1,16 +1,13 @@
 using Application;
 using Application.Dtos;
 using Application.Exceptions;
-using Application.Features.Queries.RoadTaxesFeature;
 using Application.Interfaces;
-using Application.Interfaces.Repositories;
 using Application.Models.AutoRegPaymentNotification;
 using Application.Models.RoadTaxesRequests;
 using AutoMapper;
 using Domain.Entities;
 using Domain.Settings;
 using Hangfire;
-using Infrastructure.Persistence.Context;
 using Infrastructure.Shared.Helpers;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
@@ -26,8 +23,8 @@ namespace Infrastructure.Persistence.Repositories
 {
     public partial class EntityManagerAsync : IEntityManager
     {
-        public async Task<Response<string>> GenerateRoadTaxesInvoice(
-            string customerId)
+        public async Task<Response<string>> MoveRecordToRoadTaxesTblByCustomerId(
+            string customerId, CancellationToken cancellationToken)
         {
             Response<string> response = new Response<string>();
             // A new HttpClient is created for each call of this method and is used only for the

@@ -7,32 +7,23 @@ using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Application;
 using Application.Interfaces;
-using Application.BillingUtility;
 using Application.Dtos;
 using Application.Enums;
-using Application.Helpers;
 using Application.Models;
 using Application.Models.AutoRegPaymentNotification;
-using Application.Models.PostCollectionAccountToPortalModel;
-using Application.Notifications;
 using Application.PaymentNotificationResponses;
 using Application.Queries;
 using Domain.Entities;
 using AutoMapper;
 using Dapper;
-using Application.BillingUtility.Validations;
 using Infrastructure.Persistence.Contexts;
-using Application.Transaction;
 using Newtonsoft.Json;
-using Application.Messaging.Email;
 using Microsoft.Extensions.DependencyInjection;
-using Infrastructure.Shared;
 using Hangfire;
 using Infrastructure.Shared.DapperHelper;
 using Infrastructure.Shared.Helpers;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
-using Infrastructure.Shared.Services.Interface;
 
 namespace Infrastructure.Persistence.Repositories
 {

@@ -1,3 +1,4 @@
+using Application;
 using Application.Dtos;
 using Application.Enums;
 using Application.Interfaces;
@@ -28,7 +29,7 @@ namespace Infrastructure.Persistence.Repositories
         /// mismatch, null input) return early with no per-record entries. Record-level failures are
         /// collected and reported alongside the stored records.
         /// </summary>
-        public async Task<GalriNoResponseStatusEntity<CollectionReportOutput>> CollectionReportNotificationAsync(CollectionReportInput input, CancellationToken cancellationToken)
+        public async Task<GalriNoResponseStatusEntity<CollectionReportOutput>> ProcessExternalPaymentNotification(CollectionReportInput input, CancellationToken cancellationToken)
         {
             var response = new GalriNoResponseStatusEntity<CollectionReportOutput>
             {
@@ -60,7 +61,7 @@ namespace Infrastructure.Persistence.Repositories
                 // with 4 reports rejects the whole batch before any record is looked at.
                 if (input.CollectionReportCount != input.CollectionReports.Count)
                 {
-                    CollectionCountError(input);
+                    InsertCollectionReportCountErrorsValidation(input);
                     var errorDetails = CollectionErrorCodes.GetErrorCode(ErrorCodeEnum.PAYMENT_COUNT_ERROR);
                     response.StatusCode = errorDetails.StatusCode;
                     response.StatusMessage = "Inconsistent payment record(s) count";
@@ -156,7 +157,7 @@ namespace Infrastructure.Persistence.Repositories
                     var errorDetails = CollectionErrorCodes.GetErrorCode(ErrorCodeEnum.INVALID_RECORD_FORMAT);
                     _logger.LogInformation("Duplicate Receipt No: {@dupReceipts}", duplicateRecNos);
                     var records = _mapper.Map<List<CollectionReportsDto>>(input.CollectionReports);
-                    CollectionCountError(records, "REC", input.MerchantCode);
+                    InsertDuplicateReceiptValidationErrors(records, "REC", input.MerchantCode);
 
                     validationFailedResponses.AddRange(duplicateRecNos.Select(x => new ResponseStatusEntity<CollectionReport>()
                     {
@@ -179,7 +180,7 @@ namespace Infrastructure.Persistence.Repositories
                     _logger.LogInformation("Duplicate Payment Reference : {@dupPaymentReference}", duplicateRefs);
                     var records = _mapper.Map<List<CollectionReportsDto>>(input.CollectionReports);
 
-                    CollectionCountError(records, "REF", input.MerchantCode);
+                    InsertDuplicateReceiptValidationErrors(records, "REF", input.MerchantCode);
 
                     validationFailedResponses.AddRange(duplicateRefs.Select(x => new ResponseStatusEntity<CollectionReport>()
                     {

@@ -3,21 +3,14 @@
 using System.Linq.Expressions;
 using Application;
 using Application.Commands;
-using Application.Constants.Communication;
-using Application.Constants.Messages;
 using Application.Dtos;
 using Application.Interfaces;
-using Application.MappingTables;
-using Application.Mexicash.SplittingResult;
-using Application.Models.BillRegistrations;
 using Application.Models.Collections;
 using Application.Models.RoadTaxesRequests;
 using Domain.Entities;
-using Domain.MappingTables;
 using Infrastructure.Shared.Helpers;
 using Microsoft.EntityFrameworkCore;
 using System.Net.Http;
-using Application.MappingTables.XpressApiMapping;
 
 #endregion
 
@@ -184,7 +177,7 @@ public partial class EntityManagerAsync : IEntityManager
                         MerchantCode = matchedCollectionReport?.MerchantCode,
                         ColProviderCode = matchedCollectionReport.ColProviderCode,
                         ChannelCode = matchedCollectionReport.ChannelCode,
-                        PaymentRefNumber = bulkData.SplittedPaymentRefNumber,
+                        PaymentRefNumber = bulkData.SplitedPaymentRefNumber,
                         ParentPaymentRefNumber = matchedCollectionReport.PaymentRefNumber,
                         PaymentDate = matchedCollectionReport.PaymentDate,
                         DepositSlipNumber = matchedCollectionReport.DepositSlipNumber,

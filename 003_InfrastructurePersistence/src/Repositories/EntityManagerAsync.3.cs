@@ -1,5 +1,6 @@
 using Application;
 using Application.Dtos;
+using Application.Enums;
 using Application.Interfaces;
 using Application.Queries;
 using AutoMapper;

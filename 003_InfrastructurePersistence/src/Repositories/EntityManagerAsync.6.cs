@@ -544,7 +544,7 @@ namespace Infrastructure.Persistence.Repositories
                 MerchantCode = parentReport.MerchantCode,
                 ColProviderCode = parentReport.ColProviderCode,
                 ChannelCode = parentReport.ChannelCode,
-                PaymentRefNumber = item.SplittedPaymentRefNumber,
+                PaymentRefNumber = item.SplitedPaymentRefNumber,
                 ParentPaymentRefNumber = parentReport.PaymentRefNumber,
                 PaymentDate = parentReport.PaymentDate,
                 DepositSlipNumber = parentReport.DepositSlipNumber,

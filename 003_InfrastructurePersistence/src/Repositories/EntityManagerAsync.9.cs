@@ -1,9 +1,7 @@
 using Application.Dtos;
 using Application.Enums;
 using Application.Interfaces;
-using Application.IRepositories;
 using Application.PaymentNotificationResponses;
-using Application.Utils;
 using AutoMapper;
 using Domain.Entities;
 using Infrastructure.Persistence.Contexts;

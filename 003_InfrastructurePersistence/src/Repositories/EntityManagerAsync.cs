@@ -10,10 +10,8 @@ namespace Infrastructure.Persistence.Repositories
     using Application.Interfaces.Webhook;
     using Application.Models;
     using Application.Queries;
-    using Application.Constants;
     using AutoMapper;
     using Dapper;
-    using Infrastructure.Persistence.Constants;
     using Infrastructure.Persistence.Contexts;
     using Infrastructure.Shared.ApiNegotiator;
     using Infrastructure.Shared.DapperHelper;
@@ -37,7 +35,6 @@ namespace Infrastructure.Persistence.Repositories
     using Application.Exceptions;
     using Application.MappingProfiles;
     using System.Net.Http.Json;
-    using static Application.Dtos.VisPaymentlUpdateParams;
     using Application.Queries.Collection;
 
     public partial class EntityManagerAsync : IEntityManager
@@ -467,7 +464,7 @@ namespace Infrastructure.Persistence.Repositories
                 }
 
                 //Collection Report
-                var collectionReportResult = await _context.CollectionReports.FirstOrDefaultAsync(x => x.PaymentRefNumber == request.PaymentRefNumber && x.IsReversed == false);
+                var collectionReportResult = await _context.CollectionReports.FirstOrDefaultAsync(x => x.PaymentRefNumber == request.PaymentRefNo && x.IsReversed == false);
                 if (collectionReportResult == null)
                 {
                     response.Succeeded = false;
@@ -489,7 +486,7 @@ namespace Infrastructure.Persistence.Repositories
                 }
 
                 //GET COLLECTION AGENCY 
-                var agency = await _context.CollectionAgencies.FirstOrDefaultAsync(x => x.AgencyCode == collectionReportResult.AgencyCode.Trim(), cancellationToken);
+                var agency = await _context.CollectionAgencys.FirstOrDefaultAsync(x => x.AgencyCode == collectionReportResult.AgencyCode.Trim(), cancellationToken);
                 //GET COLLECTION REVENUE
                 var revenue = await _context.CollectionRevenues.FirstOrDefaultAsync(x => x.RevenueCode == collectionReportResult.RevenueCode.Trim(), cancellationToken);
 
@@ -592,13 +589,11 @@ namespace Infrastructure.Persistence.Repositories
         }
 
         /// <summary>
-        /// This is the auto-registration road-worthiness push. It uses the shared single-payment
-        /// push with the final flag set to true.
+        /// This is the auto-registration road-worthiness push of one transaction to VIS.
         /// </summary>
         public async Task<MessageClass> PushSingleAutoRegRoadWorthinessToVIS(string transactionRefNo, CancellationToken cancellationToken)
         {
-            return await PushSingleVisPaymentAsync(transactionRefNo, LoggedOperationType.AutoRegPaymentPush,
-                 cancellationToken, true);
+            return await Sent_TransactionsRecord_ToVISAsync(transactionRefNo, cancellationToken);
         }
 
 
@@ -766,8 +761,8 @@ namespace Infrastructure.Persistence.Repositories
 
             // The combined query runs a second time through the agency set so that the AgencyId
             // column can be read.
-            var agency = await _context.CollectionAgencies.FromSqlRaw(revenueQuery, revenueCodeValues)
-                .Select(s => s.AgencyId)
+            var agency = await _context.CollectionAgencys.FromSqlRaw(revenueQuery, revenueCodeValues)
+                .Select(s => (long)s.AgencyId)
                 .ToArrayAsync(cancellationToken);
 
             // Union removes duplicate ids. If no code matched either table, the search stops here

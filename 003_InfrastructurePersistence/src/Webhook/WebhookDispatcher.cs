@@ -142,7 +142,7 @@ public class WebhookDispatcher : IWebhookDispatcher
             await UpdateDeliveryAttemptsAsync(message, null, OutboxStatus.Processing, null, cancellationToken);
             using var httpClient = _httpClientFactory.CreateClient("webhooks");
 
-            var webhookpayload = new WebhookPayload
+            var webhookpayload = new WebhookPayload<string>
             {
                 Id = message.Id.ToString(),
                 Payload = message.Payload,
@@ -171,7 +171,7 @@ public class WebhookDispatcher : IWebhookDispatcher
         }
         catch (Exception ex)
         {
-            var webhookpayload = new WebhookPayload
+            var webhookpayload = new WebhookPayload<string>
             {
                 Id = message.Id.ToString(),
                 Payload = message.Payload,

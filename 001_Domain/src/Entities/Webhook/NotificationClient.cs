@@ -7,7 +7,8 @@ namespace Domain.Entities.Webhook;
 public enum OutboxAction
 {
     New = 0,
-    Update = 1
+    Update = 1,
+    Resend = 2
 }
 
 public enum OutboxStatus
@@ -15,5 +16,6 @@ public enum OutboxStatus
     Pending = 0,
     Processing = 1,
     Completed = 2,
-    Failed = 3
+    Failed = 3,
+    Processed = 4
 }

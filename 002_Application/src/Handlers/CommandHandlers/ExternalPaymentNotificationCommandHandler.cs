@@ -11,7 +11,7 @@ using MediatR;
 namespace Application.Handlers.CommandHandlers
 {
     public class ExternalPaymentNotificationCommandHandler : Wrappers.IHandlerWrapper<ExternalPaymentNotificationCommand, CollectionReportOutput>,
-        IRequestHandler<ExternalPaymentNotificationCommand, Wrappers.Response<CollectionReportOutput>>
+        IRequestHandler<ExternalPaymentNotificationCommand, Response<CollectionReportOutput>>
     {
         private readonly IMapper _mapper;
         private readonly IEntityManager _entityManager;
@@ -22,7 +22,7 @@ namespace Application.Handlers.CommandHandlers
             _entityManager = entityManager;
         }
 
-        public async Task<Wrappers.Response<CollectionReportOutput>> Handle(ExternalPaymentNotificationCommand request, CancellationToken cancellationToken)
+        public async Task<Response<CollectionReportOutput>> Handle(ExternalPaymentNotificationCommand request, CancellationToken cancellationToken)
         {
 
             // The first argument is null because this path sends the external command form; the
@@ -54,10 +54,10 @@ namespace Application.Handlers.CommandHandlers
             // the per-item status details.
             if (!response.Status)
             {
-                return new Wrappers.Response<CollectionReportOutput>(response.ResponseObject, response.Status, $"Transaction received successfully. Kindly review status details.");
+                return new Response<CollectionReportOutput>(response.ResponseObject, response.Status, $"Transaction received successfully. Kindly review status details.");
             }
 
-            return new Wrappers.Response<CollectionReportOutput>(response.ResponseObject, response.Status, response.StatusMessage);
+            return new Response<CollectionReportOutput>(response.ResponseObject, response.Status, response.StatusMessage);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Application.Handlers.CommandHandlers
     /// response.
     /// </summary>
     public class ModifyPaymentDetailsHandler : Wrappers.IHandlerWrapper<ModifyPaymentDetailsCommand, string>,
-        IRequestHandler<ModifyPaymentDetailsCommand, Wrappers.Response<string>>
+        IRequestHandler<ModifyPaymentDetailsCommand, Response<string>>
     {
         private readonly IMapper _mapper;
         private readonly IEntityManager _entityManager;
@@ -23,12 +23,12 @@ namespace Application.Handlers.CommandHandlers
             _entityManager = entityManager;
         }
 
-        public async Task<Wrappers.Response<string>> Handle(ModifyPaymentDetailsCommand request, CancellationToken cancellationToken)
+        public async Task<Response<string>> Handle(ModifyPaymentDetailsCommand request, CancellationToken cancellationToken)
         {
             // No input check is done here; validation, if any, happens in the entity manager or
             // the pipeline.
             var payment = await _entityManager.ModifyPaymentDetailsAsync(request, cancellationToken);
-            return new Wrappers.Response<string>(payment.Data, payment.Succeeded, payment.Message);
+            return new Response<string>(payment.Data, payment.Succeeded, payment.Message);
         }
 
          

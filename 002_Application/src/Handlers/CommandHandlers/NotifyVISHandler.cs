@@ -11,7 +11,7 @@ using MediatR;
 namespace Application.Handlers.CommandHandlers
 {
     public class NotifyVISHandler : Wrappers.IHandlerWrapper<NotifyVISCommand, VISResponse>,
-        IRequestHandler<NotifyVISCommand, Wrappers.Response<VISResponse>>
+        IRequestHandler<NotifyVISCommand, Response<VISResponse>>
     {
         private readonly IMapper _mapper;
         private readonly IEntityManager _entityManager;
@@ -23,12 +23,12 @@ namespace Application.Handlers.CommandHandlers
 
         }
 
-        public async Task<Wrappers.Response<VISResponse>> Handle(NotifyVISCommand request, CancellationToken cancellationToken)
+        public async Task<Response<VISResponse>> Handle(NotifyVISCommand request, CancellationToken cancellationToken)
         {
 
             // Trim is called before the empty check, so a null reference number throws instead of
             // returning this message.
-            if (string.IsNullOrEmpty(request.TransactionRefNo.Trim())) return new Wrappers.Response<VISResponse>(null, false, $"The request does not contain any valid Transaction Ref. No. Kindly contact the Administrator.");
+            if (string.IsNullOrEmpty(request.TransactionRefNo.Trim())) return new Response<VISResponse>(null, false, $"The request does not contain any valid Transaction Ref. No. Kindly contact the Administrator.");
 
 
             // Pushes one road-worthiness record to the registry, keyed by the transaction
@@ -41,10 +41,10 @@ namespace Application.Handlers.CommandHandlers
             if (roadTaxesRecord.IsSuccessful == false)
             {
 
-                return new Wrappers.Response<VISResponse>(null, false, $"Transaction Unsuccessful. Reason: {roadTaxesRecord.StatusMessage}");
+                return new Response<VISResponse>(null, false, $"Transaction Unsuccessful. Reason: {roadTaxesRecord.StatusMessage}");
             }
 
-            return new Wrappers.Response<VISResponse>(null, true, $"Transaction Successful.");
+            return new Response<VISResponse>(null, true, $"Transaction Successful.");
         }
     }
 }

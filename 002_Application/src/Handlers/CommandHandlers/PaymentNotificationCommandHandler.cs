@@ -12,7 +12,7 @@ using System;
 namespace Application.Handlers.CommandHandlers
 {
     public class PaymentNotificationCommandHandler : Wrappers.IHandlerWrapper<PaymentNotificationCommand, string>,
-        IRequestHandler<PaymentNotificationCommand, Wrappers.Response<string>>
+        IRequestHandler<PaymentNotificationCommand, Response<string>>
     {
         private readonly IEntityManager _entityManager;
  
@@ -21,7 +21,7 @@ namespace Application.Handlers.CommandHandlers
             _entityManager = entityManager;
         }
 
-        public async Task<Wrappers.Response<string>> Handle(PaymentNotificationCommand request, CancellationToken cancellationToken)
+        public async Task<Response<string>> Handle(PaymentNotificationCommand request, CancellationToken cancellationToken)
         {
              
             // The second argument is null because this path sends the plain notification form, not
@@ -30,7 +30,7 @@ namespace Application.Handlers.CommandHandlers
 
             // Only the status and message are returned; any per-item response object from the
             // entity manager is dropped.
-            return new Wrappers.Response<string>(null, postNotificationResponse.Status, postNotificationResponse.StatusMessage);
+            return new Response<string>(null, postNotificationResponse.Status, postNotificationResponse.StatusMessage);
         }
 
     }

@@ -10,7 +10,7 @@ using MediatR;
 namespace Application.Handlers.CommandHandlers
 {
     public class PaymentNotificationRestrictionHandler : Wrappers.IHandlerWrapper<PaymentNotificationRestrictionCommand, CollectionReportOutput>,
-        IRequestHandler<PaymentNotificationRestrictionCommand,Wrappers.Response<CollectionReportOutput>>
+        IRequestHandler<PaymentNotificationRestrictionCommand,Response<CollectionReportOutput>>
     {
         private readonly IEntityManager _entityManager;
 
@@ -19,7 +19,7 @@ namespace Application.Handlers.CommandHandlers
             _entityManager = entityManager;
         }
 
-        public async Task<Wrappers.Response<CollectionReportOutput>> Handle(PaymentNotificationRestrictionCommand request, CancellationToken cancellationToken)
+        public async Task<Response<CollectionReportOutput>> Handle(PaymentNotificationRestrictionCommand request, CancellationToken cancellationToken)
         {
 
             // Checks the notification against collection limits without posting the payment.
@@ -46,7 +46,7 @@ namespace Application.Handlers.CommandHandlers
 
             // The message is the same fixed acknowledgement whether or not validation passed;
             // callers must read Status and the per-item details.
-            return new Wrappers.Response<CollectionReportOutput>(response.ResponseObject, response.Status, $"Transaction received successfully. Kindly review status details.");
+            return new Response<CollectionReportOutput>(response.ResponseObject, response.Status, $"Transaction received successfully. Kindly review status details.");
         }
     }
 }

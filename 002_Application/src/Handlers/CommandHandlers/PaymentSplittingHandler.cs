@@ -11,7 +11,7 @@ using Microsoft.Extensions.Logging;
 namespace Application.Handlers.CommandHandlers
 {
     public class PaymentSplittingHandler : Wrappers.IHandlerWrapper<PaymentSplittingCommand, string>,
-        IRequestHandler<PaymentSplittingCommand, Wrappers.Response<string>>
+        IRequestHandler<PaymentSplittingCommand, Response<string>>
     {
         private readonly IMapper _mapper;
         private readonly IEntityManager _entityManager;
@@ -22,21 +22,21 @@ namespace Application.Handlers.CommandHandlers
             _entityManager = entityManager;
         }
 
-        public async Task<Wrappers.Response<string>> Handle(PaymentSplittingCommand request, CancellationToken cancellationToken)
+        public async Task<Response<string>> Handle(PaymentSplittingCommand request, CancellationToken cancellationToken)
         {
             // A null reference number throws at Trim; only empty or whitespace values get this
             // message.
-            if (string.IsNullOrEmpty(request.PaymentRefNumber.Trim())) return new Wrappers.Response<string>(null, false, $"The request does not contain any valid Payment Ref. Number. Kindly contact the Administrator.");
+            if (string.IsNullOrEmpty(request.PaymentRefNumber.Trim())) return new Response<string>(null, false, $"The request does not contain any valid Payment Ref. Number. Kindly contact the Administrator.");
             var payment = await _entityManager.ProcessPaymentSplittingAsync(request, cancellationToken);
 
             // The failure text prefixes the entity manager's reason; success returns a fixed
             // message with no data.
             if (payment.IsSuccessful == false)
             {
-                return new Wrappers.Response<string>(null, false, $"Transaction Unsuccessful : {payment.StatusMessage}");
+                return new Response<string>(null, false, $"Transaction Unsuccessful : {payment.StatusMessage}");
             }
 
-            return new Wrappers.Response<string>(null, true, $"Transaction Successful.");
+            return new Response<string>(null, true, $"Transaction Successful.");
         }
     }
 }

@@ -9,8 +9,8 @@ using Microsoft.Extensions.Logging;
 
 namespace Application.Handlers.CommandHandlers
 {
-    public class ProcessPaymentNormalisationCommandHandler : Wrappers.IHandlerWrapper<ProcessPaymentNormalisationCommand, Wrappers.Response<string>>,
-        IRequestHandler<ProcessPaymentNormalisationCommand, Wrappers.Response<Wrappers.Response<string>>>
+    public class ProcessPaymentNormalisationCommandHandler : Wrappers.IHandlerWrapper<ProcessPaymentNormalisationCommand, Response<string>>,
+        IRequestHandler<ProcessPaymentNormalisationCommand, Response<Response<string>>>
     {
         private readonly IEntityManager _entityManager;
 
@@ -23,15 +23,15 @@ namespace Application.Handlers.CommandHandlers
         /// The result type nests a response inside a response, yet the outer data is always null,
         /// so only the flag and message carry information.
         /// </summary>
-        public async Task<Wrappers.Response<Wrappers.Response<string>>> Handle(ProcessPaymentNormalisationCommand request, CancellationToken cancellationToken)
+        public async Task<Response<Response<string>>> Handle(ProcessPaymentNormalisationCommand request, CancellationToken cancellationToken)
         {
             var normalisationResult = await _entityManager.ProcessPaymentNormalisation(request);
             // Both branches build the same response, so the outcome does not depend on this check.
             if (normalisationResult.Succeeded)
             {
-                return new Wrappers.Response<Wrappers.Response<string>>(null, normalisationResult.Succeeded, normalisationResult.Message);
+                return new Response<Response<string>>(null, normalisationResult.Succeeded, normalisationResult.Message);
             }
-            return new Wrappers.Response<Wrappers.Response<string>>(null, normalisationResult.Succeeded, normalisationResult.Message);
+            return new Response<Response<string>>(null, normalisationResult.Succeeded, normalisationResult.Message);
         }
     }
 }

@@ -11,7 +11,7 @@ using Microsoft.Extensions.Logging;
 namespace Application.Handlers.CommandHandlers
 {
     public class ProcessRoadTaxesRecordCollectionsHandler : Wrappers.IHandlerWrapper<RoadTaxesRecordCollectionsCommand, string>,
-        IRequestHandler<RoadTaxesRecordCollectionsCommand, Wrappers.Response<string>>
+        IRequestHandler<RoadTaxesRecordCollectionsCommand, Response<string>>
     {
         private readonly IMapper _mapper;
         private readonly IEntityManager _entityManager;
@@ -25,7 +25,7 @@ namespace Application.Handlers.CommandHandlers
         /// <summary>
         /// No reference-number check is done here, unlike the registry push handler.
         /// </summary>
-        public async Task<Wrappers.Response<string>> Handle(RoadTaxesRecordCollectionsCommand request, CancellationToken cancellationToken)
+        public async Task<Response<string>> Handle(RoadTaxesRecordCollectionsCommand request, CancellationToken cancellationToken)
         {
             var roadTaxesRecord = await _entityManager.ProcessRoadTaxesRecordCollections(request, cancellationToken);
 
@@ -34,10 +34,10 @@ namespace Application.Handlers.CommandHandlers
 
                 // Both outcomes append the transaction reference, labelled as the customer id, to
                 // the entity manager's message.
-                return new Wrappers.Response<string>(null, false, $"{roadTaxesRecord.StatusMessage} For Customer Id :- {request.TransactionRefNo}");
+                return new Response<string>(null, false, $"{roadTaxesRecord.StatusMessage} For Customer Id :- {request.TransactionRefNo}");
             }
 
-            return new Wrappers.Response<string>(null, true, $"{roadTaxesRecord.StatusMessage} For Customer Id :- {request.TransactionRefNo}");
+            return new Response<string>(null, true, $"{roadTaxesRecord.StatusMessage} For Customer Id :- {request.TransactionRefNo}");
         }
     }
 }

@@ -10,7 +10,7 @@ using Microsoft.Extensions.Logging;
 namespace Application.Handlers.CommandHandlers
 {
     public class PushedToPayersLedgerStatusHandler : Wrappers.IHandlerWrapper<PushedToPayersLedgerStatusCommand, string>,
-        IRequestHandler<PushedToPayersLedgerStatusCommand, Wrappers.Response<string>>
+        IRequestHandler<PushedToPayersLedgerStatusCommand, Response<string>>
     {
         private readonly IMapper _mapper;
         private readonly IEntityManager _entityManager;
@@ -21,7 +21,7 @@ namespace Application.Handlers.CommandHandlers
             _entityManager = entityManager;
         }
 
-        public async Task<Wrappers.Response<string>> Handle(PushedToPayersLedgerStatusCommand request, CancellationToken cancellationToken)
+        public async Task<Response<string>> Handle(PushedToPayersLedgerStatusCommand request, CancellationToken cancellationToken)
         {
 
             // No input check is done here; failures surface only through the entity manager's
@@ -32,10 +32,10 @@ namespace Application.Handlers.CommandHandlers
             {
                 // Failure text carries the entity manager's reason; success returns a fixed
                 // message.
-                return new Wrappers.Response<string>(null, false, $"Transaction Unsuccessful : {payment.StatusMessage}");
+                return new Response<string>(null, false, $"Transaction Unsuccessful : {payment.StatusMessage}");
             }
 
-            return new Wrappers.Response<string>(null, true, $"Transaction Successful.");
+            return new Response<string>(null, true, $"Transaction Successful.");
         }
 
          

@@ -11,7 +11,7 @@ using System;
 namespace Application.Handlers.CommandHandlers
 {
     public class SendSplittedRecordHandler : Wrappers.IHandlerWrapper<SendSplittedRecordCommand, string>,
-        IRequestHandler<SendSplittedRecordCommand, Wrappers.Response<string>>
+        IRequestHandler<SendSplittedRecordCommand, Response<string>>
     {
         private readonly IMapper _mapper;
         private readonly IEntityManager _entityManager;
@@ -22,21 +22,21 @@ namespace Application.Handlers.CommandHandlers
             _entityManager = entityManager;
         }
 
-        public async Task<Wrappers.Response<string>> Handle(SendSplittedRecordCommand request, CancellationToken cancellationToken)
+        public async Task<Response<string>> Handle(SendSplittedRecordCommand request, CancellationToken cancellationToken)
         {
             // Trim throws on a null reference number; only empty or whitespace values get this
             // message.
-            if (string.IsNullOrEmpty(request.PaymentRefNumber.Trim())) return new Wrappers.Response<string>(null, false, $"The request does not contain any valid Payment Ref. Number. Kindly contact the Administrator.");
+            if (string.IsNullOrEmpty(request.PaymentRefNumber.Trim())) return new Response<string>(null, false, $"The request does not contain any valid Payment Ref. Number. Kindly contact the Administrator.");
 
             // Copies the split record into the collection report table for this payment reference.
             var payment = await _entityManager.SendSplittedRecordToCollectionReportTableAsync(request, cancellationToken);
 
             if (payment.IsSuccessful == false)
             {
-                return new Wrappers.Response<string>(null, false, $"Transaction Unsuccessful : {payment.StatusMessage}");
+                return new Response<string>(null, false, $"Transaction Unsuccessful : {payment.StatusMessage}");
             }
 
-            return new Wrappers.Response<string>(null, true, $"Transaction Successful.");
+            return new Response<string>(null, true, $"Transaction Successful.");
         }
     }
 }

@@ -12,7 +12,7 @@ using Microsoft.Extensions.Logging;
 namespace Application.Handlers.CommandHandlers
 {
     public class UpdateAllRoadTaxesDetailsDownloadedHandler : Wrappers.IHandlerWrapper<UpdateAllRoadTaxesDetailsDownloadedCommand, UpdateRoadTaxesDetailsDownloadedResponse>,
-        IRequestHandler<UpdateAllRoadTaxesDetailsDownloadedCommand, Wrappers.Response<UpdateRoadTaxesDetailsDownloadedResponse>>
+        IRequestHandler<UpdateAllRoadTaxesDetailsDownloadedCommand, Response<UpdateRoadTaxesDetailsDownloadedResponse>>
     {
         private readonly IMapper _mapper;
         private readonly IEntityManager _entityManager;
@@ -25,11 +25,11 @@ namespace Application.Handlers.CommandHandlers
 
         }
 
-        public async Task<Wrappers.Response<UpdateRoadTaxesDetailsDownloadedResponse>> Handle(UpdateAllRoadTaxesDetailsDownloadedCommand request, CancellationToken cancellationToken)
+        public async Task<Response<UpdateRoadTaxesDetailsDownloadedResponse>> Handle(UpdateAllRoadTaxesDetailsDownloadedCommand request, CancellationToken cancellationToken)
         {
 
             // An empty list is rejected early; a null list throws on Count instead.
-            if (request.collectionReportDetails.Count <= 0) return new Wrappers.Response<UpdateRoadTaxesDetailsDownloadedResponse>(null, false, $"The request does not contain any valid Payment Ref. No. Kindly contact the Administrator.");
+            if (request.collectionReportDetails.Count <= 0) return new Response<UpdateRoadTaxesDetailsDownloadedResponse>(null, false, $"The request does not contain any valid Payment Ref. No. Kindly contact the Administrator.");
 
 
             // Data, success flag and message from the entity manager are passed through as they
@@ -37,7 +37,7 @@ namespace Application.Handlers.CommandHandlers
             var payment = await _entityManager.UpdateAllRoadTaxesDetailsDownloaded(request, cancellationToken);
 
 
-            return new Wrappers.Response<UpdateRoadTaxesDetailsDownloadedResponse>(payment.Data, payment.Succeeded, payment.Message);
+            return new Response<UpdateRoadTaxesDetailsDownloadedResponse>(payment.Data, payment.Succeeded, payment.Message);
         }
     }
 }

@@ -12,7 +12,7 @@ using Microsoft.Extensions.Logging;
 namespace Application.Handlers.CommandHandlers
 {
     public class UpdateAllRoadTaxesDownloadedHandler : Wrappers.IHandlerWrapper<UpdateAllRoadTaxesDownloadedCommand, UpdateRoadTaxesDownloadedResponse>,
-        IRequestHandler<UpdateAllRoadTaxesDownloadedCommand, Wrappers.Response<UpdateRoadTaxesDownloadedResponse>>
+        IRequestHandler<UpdateAllRoadTaxesDownloadedCommand, Response<UpdateRoadTaxesDownloadedResponse>>
     {
         private readonly IMapper _mapper;
         private readonly IEntityManager _entityManager;
@@ -25,18 +25,18 @@ namespace Application.Handlers.CommandHandlers
 
         }
 
-        public async Task<Wrappers.Response<UpdateRoadTaxesDownloadedResponse>> Handle(UpdateAllRoadTaxesDownloadedCommand request, CancellationToken cancellationToken)
+        public async Task<Response<UpdateRoadTaxesDownloadedResponse>> Handle(UpdateAllRoadTaxesDownloadedCommand request, CancellationToken cancellationToken)
         {
 
             // An empty list returns this message; a null list throws on Count instead.
-            if (request.collectionReportDetails.Count <= 0) return new Wrappers.Response<UpdateRoadTaxesDownloadedResponse>(null, false, $"The request does not contain any valid Payment Ref. No. Kindly contact the Administrator.");
+            if (request.collectionReportDetails.Count <= 0) return new Response<UpdateRoadTaxesDownloadedResponse>(null, false, $"The request does not contain any valid Payment Ref. No. Kindly contact the Administrator.");
 
 
             // Result fields are copied into a fresh response with no further checks.
             var payment = await _entityManager.UpdateAllRoadTaxesDownloaded(request, cancellationToken);
 
 
-            return new Wrappers.Response<UpdateRoadTaxesDownloadedResponse>(payment.Data, payment.Succeeded, payment.Message);
+            return new Response<UpdateRoadTaxesDownloadedResponse>(payment.Data, payment.Succeeded, payment.Message);
         }
     }
 }

@@ -13,7 +13,7 @@ using Application.Wrappers;
 namespace Application.Handlers.CommandHandlers
 {
     internal class UpdateCollectionAutomaticCommandHandler : Wrappers.IHandlerWrapper<UpdateCollectionAutomaticCommand, string>,
-        IRequestHandler<UpdateCollectionAutomaticCommand, Wrappers.Response<string>>
+        IRequestHandler<UpdateCollectionAutomaticCommand, Response<string>>
     {
         private readonly IEntityManager _entityManager;
         public UpdateCollectionAutomaticCommandHandler(IEntityManager entityManager)
@@ -21,7 +21,7 @@ namespace Application.Handlers.CommandHandlers
             _entityManager = entityManager;
         }
 
-        public async Task<Wrappers.Response<string>> Handle(UpdateCollectionAutomaticCommand request, CancellationToken cancellationToken)
+        public async Task<Response<string>> Handle(UpdateCollectionAutomaticCommand request, CancellationToken cancellationToken)
         {
 
             // Returns the entity manager's response as it is, with no checks or rewrapping here.

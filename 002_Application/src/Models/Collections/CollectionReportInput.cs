@@ -104,4 +104,6 @@ public class CollectionReportInput
     public string ColProviderCode { get; set; }
     public string AssessmentNo { get; set; }
     public decimal? AmountPaid { get; set; }
+    public string PaymentNotificationRequestMode { get; set; }
+    public string ExternalLoggingId { get; set; }
 }

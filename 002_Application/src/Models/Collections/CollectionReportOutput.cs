@@ -24,4 +24,6 @@ public class CollectionReportResponse : GalriNoResponseStatusDto
     /// </summary>
     [JsonIgnore]
     public bool IsFreshPayment { get; set; }
+    [JsonIgnore]
+    public bool IsWithHoldingTax { get; set; }
 }

@@ -97,6 +97,7 @@ namespace Application.Models.RoadTaxesRequests
             public string ProductCode { get; set; }
             public string ProductName { get; set; }
             public double ProductAmount { get; set; }
+            public string ProductPaymentRefNumber { get; set; }
         }
 
         public class ValidatedAutoRegServiceResponse

@@ -11,4 +11,8 @@ public class GetCollectionSearchQuery : IRequestWrapper<List<CollectionSearchRes
     public DateTime EndDate { get; set; }
     public string PayerName { get; set; }
     public List<string> RevenueCodes { get; set; }
+    public List<string> PaymentMethods { get; set; }
+    public List<string> Channels { get; set; }
+    public List<string> Providers { get; set; }
+    public string PayTransactionId { get; set; }
 }

@@ -1,0 +1,10 @@
+using Application.Models.RoadTaxesRequests;
+using Application.Wrappers;
+
+namespace Application.Commands
+{
+    public class NotifyVISCommand : IRequestWrapper<VISResponse>
+    {
+        public string TransactionRefNo { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Application.Dtos
+{
+    /// <summary>
+    /// One line of a normalised payment's breakdown.
+    /// </summary>
+    public class NormalizedPaymentDetailsResponse
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Application.Dtos
+{
+    /// <summary>
+    /// The reference of one pulled road-tax record to mark as downloaded.
+    /// </summary>
+    public class RoadTaxesPulledUpdateDetails
+    {
+        public string TransactionRefNo { get; set; }
+    }
+}
