@@ -44,7 +44,3 @@ recurringJobs.AddOrUpdate<ICleanEventLogs>("delete-previous-logs", c => c.Delete
 recurringJobs.AddOrUpdate<ICleanEventLogs>("delete-restriction-validation-logs", c => c.DeleteCollectionRestrictionValidationLogsAsync(defaultConnection), Cron.Daily());
 
 app.Run();
-
-public partial class Program
-{
-}
