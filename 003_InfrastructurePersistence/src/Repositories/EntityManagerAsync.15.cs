@@ -79,7 +79,8 @@ namespace Infrastructure.Persistence.Repositories
                     {
                         // Walks back by AgencyId until it finds a code that parses as a decimal,
                         // then adds one. For example, with codes "105" (id 7) and "HQ" (id 8), id
-                        // 8 is skipped and the new code is "106".
+                        // 8 is skipped and the new code is "106". With no numeric code at all the
+                        // new code is "0".
                         while (true)
                         {
                             if (decimal.TryParse(checkIfEmpty, out newCode))
@@ -95,6 +96,10 @@ namespace Infrastructure.Persistence.Repositories
                                              .OrderByDescending(x => x.AgencyId)
                                              .Select(x => new { x.AgencyCode, x.AgencyId }).Where(x => x.AgencyId < previousId.AgencyId)
                                              .FirstOrDefaultAsync(); // Fetch the single latest entity
+                                if (previousId == null)
+                                {
+                                    break;
+                                }
                                 checkIfEmpty = previousId.AgencyCode;
                             }
                         }
