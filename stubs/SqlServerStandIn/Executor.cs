@@ -443,7 +443,8 @@ public sealed class Executor
         {
             var type = i < columns.Count ? columns[i].Type : null;
             type ??= SqlType.ForValue(rows.Select(r => r[i]).FirstOrDefault(v => v is not DBNull));
-            resultColumns.Add(new ResultColumn(i < columns.Count && columns[i].Name.Length > 0 ? columns[i].Name : reader.GetName(i), type));
+            var name = i < columns.Count ? columns[i].Name : reader.GetName(i);
+            resultColumns.Add(new ResultColumn(name.Length > 128 ? "" : name, type));
         }
         var result = new StatementResult
         {
@@ -484,12 +485,19 @@ public sealed class Executor
             return;
         translator.Append(insert.Columns.Last().LastTokenIndex, () => $", [{identity.Name}]");
         if (insert.InsertSource is ValuesInsertSource values)
-            foreach (var row in values.RowValues)
-                translator.Append(row.ColumnValues.Last().LastTokenIndex, () => ", " + NextIdentity(table, identity));
+            for (var i = 0; i < values.RowValues.Count; i++)
+            {
+                var offset = i + 1;
+                translator.Append(values.RowValues[i].ColumnValues.Last().LastTokenIndex, () => ", " + NextIdentity(table, identity, offset));
+            }
     }
 
-    private static string NextIdentity(TableInfo table, ColumnInfo identity) =>
-        $"(SELECT IFNULL(MAX([{identity.Name}]), 0) + 1 FROM [{(table.Schema == "dbo" ? "main" : table.Schema)}].[{table.Name}])";
+    /// <summary>
+    /// The next value of an identity column that is not the rowid; the offset keeps the rows of
+    /// one multi-row INSERT apart.
+    /// </summary>
+    private static string NextIdentity(TableInfo table, ColumnInfo identity, int offset = 1) =>
+        $"(SELECT IFNULL(MAX([{identity.Name}]), 0) + {offset} FROM [{(table.Schema == "dbo" ? "main" : table.Schema)}].[{table.Name}])";
 
     /// <summary>
     /// The MERGE EF Core sends for four or more inserts: each VALUES row is inserted on its own and

@@ -236,8 +236,8 @@ public sealed class Translator
             }
             if (FunctionNames.TryGetValue(node.FunctionName.Value, out var name))
                 _t.Replace(node.FunctionName.FirstTokenIndex, node.FunctionName.LastTokenIndex, () => name);
-            if (DatePartFunctions.Contains(node.FunctionName.Value) && node.Parameters.Count > 0 && node.Parameters[0] is ColumnReferenceExpression part)
-                _t.Replace(part.FirstTokenIndex, part.LastTokenIndex, () => "'" + part.MultiPartIdentifier.Identifiers.Last().Value + "'");
+            if (DatePartFunctions.Contains(node.FunctionName.Value) && node.Parameters.Count > 0 && node.Parameters[0] is IdentifierLiteral part)
+                _t.Replace(part.FirstTokenIndex, part.LastTokenIndex, () => "'" + part.Value + "'");
         }
 
         public override void Visit(BinaryExpression node)

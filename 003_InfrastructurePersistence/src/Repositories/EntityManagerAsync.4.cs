@@ -330,10 +330,9 @@ public partial class EntityManagerAsync : IEntityManager
                     bc.StatusMessage = msg.StatusMessage;
                 }
 
-            // The input block keys on ColProviderCategory, not ProviderCode, to choose the
-            // provider.
+            // The input block keys on the batch's ColProviderCode to choose the provider.
             if (input != null && input.CollectionReportInputDetails != null)
-                if (Enum.TryParse(input.CollectionReportInputDetails.ColProviderCategory, out ColProviderCode codeResult))
+                if (Enum.TryParse(input.CollectionReportInputDetails.ColProviderCode, out ColProviderCode codeResult))
                     switch (codeResult)
                     {
                         case ColProviderCode.DMV:

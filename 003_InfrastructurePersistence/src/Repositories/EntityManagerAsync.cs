@@ -750,10 +750,10 @@ namespace Infrastructure.Persistence.Repositories
             var revenueCodeValues = input.RevenueCodes.Cast<object>().ToArray();
 
             // The same codes are tried as revenue codes and as agency codes. The result then holds
-            // a RevenueId column and an AgencyId column, and the other column is NULL in each row.
-            string revenueQuery = @"SELECT a.RevenueId,NULL AS AgencyId FROM [Collection].CollectionRevenue a WHERE a.RevenueCode IN (" + revenueCodeParameters + @")
+            // a RevenueId column and an AgencyId column, and the other column is 0 in each row.
+            string revenueQuery = @"SELECT a.RevenueId,0 AS AgencyId FROM [Collection].CollectionRevenue a WHERE a.RevenueCode IN (" + revenueCodeParameters + @")
                                 UNION ALL
-                                SELECT NULL AS RevenueId,a.AgencyId FROM [Collection].CollectionAgency a WHERE a.AgencyCode IN (" + revenueCodeParameters + @")";
+                                SELECT 0 AS RevenueId,a.AgencyId FROM [Collection].CollectionAgency a WHERE a.AgencyCode IN (" + revenueCodeParameters + @")";
 
             var revenue = await _context.CollectionRevenues.FromSqlRaw(revenueQuery, revenueCodeValues)
                 .Select(s => s.RevenueId)
@@ -786,11 +786,11 @@ namespace Infrastructure.Persistence.Repositories
 
             //End Revenue filter
             string strQuery =
-                @"SELECT CASE WHEN normal.PaymentRefNumber IS NOT NULL THEN 1 ELSE 0 END AS IsNormalised,normal.* AS CollectionReportNormalisation, a.* AS CollectionReport,CP.ProviderName AS ProviderName,ch.ChannelName AS ChannelName,p.PaymentMethodName AS PaymentMethodName FROM [Collection].CollectionReports AS a
-                JOIN [Collection].CollectionChannels AS ch ON a.ChannelCode = ch.ChannelCode
-                JOIN [Collection].CollectionProviders AS CP ON a.ColProviderCode = CP.ColProviderCode
-                JOIN [Collection].PaymentMethods AS p ON a.PaymentMethodCode =p.PaymentMethodCode
-                LEFT JOIN [Collection].CollectionReportNormalisations AS normal ON a.PaymentRefNumber = normal.PaymentRefNumber
+                @"SELECT a.* FROM [Collection].CollectionReport AS a
+                JOIN [Collection].CollectionChannel AS ch ON a.ChannelCode = ch.ChannelCode
+                JOIN [Collection].CollectionProvider AS CP ON a.ColProviderCode = CP.ColProviderCode
+                JOIN [Collection].PaymentMethod AS p ON a.PaymentMethodCode =p.PaymentMethodCode
+                LEFT JOIN [Collection].CollectionReportNormalisation AS normal ON a.PaymentRefNumber = normal.PaymentRefNumber
                 WHERE a.IsReversed = 0 AND a.Amount >  0 AND a.PayerName LIKE {2}
                 AND a.PaymentDate >= {0} AND a.PaymentDate <= {1}
                 AND a.RevenueId IN (" + revenueFilter + ")";

@@ -1,0 +1,227 @@
+using Application;
+using Application.Dtos;
+using Application.Models;
+using Application.Models.Collections;
+using Xunit;
+
+namespace Tests;
+
+/// <summary>
+/// The jobs banks, providers and outside parties call: payment notifications and their restriction
+/// checks, verification and payment look-ups.
+/// </summary>
+[Collection(ProgramCollection.Name)]
+public class PaymentJobsTests
+{
+    private readonly ProgramFixture _program;
+
+    public PaymentJobsTests(ProgramFixture program) => _program = program;
+
+    private async Task Notify(string paymentRefNumber, decimal amount, string payerUtin = "", string assessmentNo = "")
+    {
+        await _program.SeedPaymentReferenceDataAsync();
+        var response = await _program.PostAsync<string>("PaymentNotificationCommand", new { CollectionReportDetails = _program.Payment(paymentRefNumber, amount, payerUtin: payerUtin, assessmentNo: assessmentNo) });
+        Assert.True(response.Succeeded, response.Message);
+    }
+
+    [Fact]
+    public async Task PaymentNotification_stores_the_payment()
+    {
+        await Notify("PN-0001", 1500m);
+
+        Assert.Equal(1500m, await _program.ScalarAsync<decimal>("SELECT Amount FROM Collection.CollectionReport WHERE PaymentRefNumber = 'PN-0001' AND ReceiptNo = 'RCT-PN-0001'"));
+    }
+
+    [Fact]
+    public async Task A_repeated_notification_updates_the_payer_but_not_the_amount_and_a_reused_receipt_is_numbered_on()
+    {
+        await Notify("PN-0002", 1600m);
+
+        var repeated = _program.Payment("PN-0002", 9999m);
+        repeated["PayerName"] = "Adewale J. Johnson";
+        Assert.Equal("Operation Successful", (await _program.PostAsync<string>("PaymentNotificationCommand", new { CollectionReportDetails = repeated })).Message);
+        Assert.Equal(1600m, await _program.ScalarAsync<decimal>("SELECT Amount FROM Collection.CollectionReport WHERE PaymentRefNumber = 'PN-0002' AND PayerName = 'Adewale J. Johnson'"));
+
+        var reusedReceipt = _program.Payment("PN-0003", 1700m);
+        reusedReceipt["ReceiptNo"] = "RCT-PN-0002";
+        await _program.PostAsync<string>("PaymentNotificationCommand", new { CollectionReportDetails = reusedReceipt });
+        Assert.Equal("RCT-PN-0002_1", await _program.ScalarAsync<string>("SELECT ReceiptNo FROM Collection.CollectionReport WHERE PaymentRefNumber = 'PN-0003'"));
+    }
+
+    [Fact]
+    public async Task ExternalPaymentNotification_stores_each_report_of_a_batch_for_each_provider()
+    {
+        await _program.SeedPaymentReferenceDataAsync();
+
+        var dmv = await _program.PostAsync<CollectionReportOutput>("ExternalPaymentNotificationCommand", new
+        {
+            CollectionReportInputDetails = new { MerchantCode = "OGSS", ColProviderCode = "DMV", CollectionReportCount = 1, CollectionReports = new[] { _program.Payment("EXT-DMV-1", 700m) } }
+        });
+        Assert.True(dmv.Succeeded, dmv.Message);
+
+        var frsc = await _program.PostAsync<CollectionReportOutput>("ExternalPaymentNotificationCommand", new
+        {
+            CollectionReportInputDetails = new
+            {
+                MerchantCode = "OGSS", ColProviderCode = "FRSC", CollectionReportCount = 2,
+                CollectionReports = new[] { _program.Payment("EXT-FRSC-1", 800m, "FRSC"), _program.Payment("EXT-FRSC-2", 900m, "FRSC") }
+            }
+        });
+        Assert.True(frsc.Succeeded, frsc.Message);
+        Assert.All(frsc.Data.CollectionReports, r => Assert.Equal("00", r.StatusCode));
+        Assert.Equal(3, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionReport WHERE PaymentRefNumber IN ('EXT-DMV-1', 'EXT-FRSC-1', 'EXT-FRSC-2')"));
+    }
+
+    [Fact]
+    public async Task ExternalPaymentNotification_refuses_a_wrong_count_an_unknown_merchant_and_a_repeated_reference_in_a_batch()
+    {
+        await _program.SeedPaymentReferenceDataAsync();
+        Task<Response<CollectionReportOutput>> Send(string merchant, int count, params Dictionary<string, object>[] reports) =>
+            _program.PostAsync<CollectionReportOutput>("ExternalPaymentNotificationCommand", new
+            {
+                CollectionReportInputDetails = new { MerchantCode = merchant, ColProviderCode = "FRSC", CollectionReportCount = count, CollectionReports = reports }
+            });
+
+        var wrongCount = await Send("OGSS", 2, _program.Payment("EXT-BAD-1", 10m, "FRSC"));
+        Assert.Equal((false, "Transaction received successfully. Kindly review status details."), (wrongCount.Succeeded, wrongCount.Message));
+        Assert.False((await Send("NOPE", 1, _program.Payment("EXT-BAD-2", 10m, "FRSC"))).Succeeded);
+        var repeated = await Send("OGSS", 2, _program.Payment("EXT-DUP-1", 10m, "FRSC"), _program.Payment("EXT-DUP-1", 10m, "FRSC"));
+        Assert.Contains(repeated.Data.CollectionReports, r => r.StatusMessage == "Duplicate Payment Reference Detected:: EXT-DUP-1");
+        Assert.Equal(0, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionReport WHERE PaymentRefNumber LIKE 'EXT-BAD-%' OR PaymentRefNumber = 'EXT-DUP-1'"));
+    }
+
+    [Fact]
+    public async Task PaymentNotificationRestriction_applies_the_providers_and_revenues_rules()
+    {
+        await _program.SeedPaymentReferenceDataAsync();
+        await _program.ExecuteAsync("UPDATE Collection.CollectionRevenue SET MinimunAmount = 100, PayerValidationRequired = 1 WHERE RevenueCode = @code", new { code = _program.RevenueCode });
+        try
+        {
+            var response = await _program.PostAsync<CollectionReportOutput>("PaymentNotificationRestrictionCommand", new
+            {
+                CollectionValidationRequest = new
+                {
+                    merchantCode = "OGSS", colProviderCode = "RSTR", collectionReportValidationCount = 4,
+                    CollectionReportValidationRequests = new[]
+                    {
+                        new { PaymentRefNumber = "RS-OK", Amount = 500m, RevenueCode = _program.RevenueCode, PayerId = "UTIN-9" },
+                        new { PaymentRefNumber = "RS-MIN", Amount = 50m, RevenueCode = _program.RevenueCode, PayerId = "UTIN-9" },
+                        new { PaymentRefNumber = "RS-MAX", Amount = 6000m, RevenueCode = _program.RevenueCode, PayerId = "UTIN-9" },
+                        new { PaymentRefNumber = "RS-PAYER", Amount = 500m, RevenueCode = _program.RevenueCode, PayerId = "" }
+                    }
+                }
+            });
+
+            var status = response.Data.CollectionReports.ToDictionary(r => r.PaymentRefNumber, r => r.StatusCode);
+            Assert.Equal("00", status["RS-OK"]);
+            Assert.Equal("28", status["RS-MIN"]);
+            Assert.Equal("27", status["RS-MAX"]);
+            Assert.Equal("08", status["RS-PAYER"]);
+            Assert.False(response.Succeeded);
+            Assert.Equal(4, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionRestrictionValidationLog WHERE PaymentRefNumber LIKE 'RS-%'"));
+        }
+        finally
+        {
+            await _program.ExecuteAsync("UPDATE Collection.CollectionRevenue SET MinimunAmount = NULL, PayerValidationRequired = 0 WHERE RevenueCode = @code", new { code = _program.RevenueCode });
+        }
+    }
+
+    [Fact]
+    public async Task A_restricted_providers_stored_payment_is_logged_for_notification_by_the_background_job()
+    {
+        await _program.SeedPaymentReferenceDataAsync();
+
+        var response = await _program.PostAsync<CollectionReportOutput>("ExternalPaymentNotificationCommand", new
+        {
+            CollectionReportInputDetails = new { MerchantCode = "OGSS", ColProviderCode = "DMV", CollectionReportCount = 1, CollectionReports = new[] { _program.Payment("RS-PAID", 300m, "RSTR", payerUtin: "UTIN-RS") } }
+        });
+        Assert.True(response.Succeeded, response.Message);
+
+        var logged = 0;
+        for (var attempt = 0; attempt < 50 && logged == 0; attempt++)
+        {
+            await Task.Delay(200);
+            logged = await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionRestrictionValidationLog WHERE PaymentRefNumber = 'RS-PAID' AND UseForNotification = 0 AND Amount = 300");
+        }
+        Assert.Equal(1, logged);
+    }
+
+    [Fact]
+    public async Task Verification_jobs_find_a_stored_payment_by_its_reference()
+    {
+        await Notify("VF-0001", 2500m, payerUtin: "UTIN-VF");
+
+        var verify = await _program.PostAsync<List<PaymentDetails>>("VerifyPaymentQuery", new { PaymentRefNo = "VF-0001" });
+        Assert.Equal(2500m, Assert.Single(verify.Data).Amount);
+        var details = await _program.PostAsync<PaymentDetails>("VerifyPaymentDetailsQuery", new { PaymentReferenceNo = "VF-0001" });
+        Assert.Equal("UTIN-VF", details.Data.PayerUtin);
+        var forAssessment = await _program.PostAsync<PaymentDetails>("VerifyPaymentDetailsForAssessmentPurposeQuery", new { PaymentReferenceNo = "VF-0001" });
+        Assert.Equal("Pay Bank", forAssessment.Data.BankName);
+        var receipts = await _program.PostAsync<VerifyReceiptsDetailsResponse>("VerifyReceiptsDetailsQuery", new
+        {
+            ReceiptsDetailsRequest = new[] { new { PaymentRefNumber = "VF-0001", PaymentAmount = 2500m }, new { PaymentRefNumber = "VF-0001", PaymentAmount = 100m }, new { PaymentRefNumber = "NOPE", PaymentAmount = 1m } }
+        });
+        Assert.Equal((3, 1, 2500m), (receipts.Data.TotalReceiptSentCount, receipts.Data.TotalValidReceiptCount, receipts.Data.TotalValidAmount));
+        Assert.False((await _program.PostAsync<PaymentDetails>("VerifyPaymentDetailsQuery", new { PaymentReferenceNo = "NOPE" })).Succeeded);
+    }
+
+    [Fact]
+    public async Task Payment_lookups_find_stored_payments_by_reference_payer_bank_and_period()
+    {
+        await Notify("LK-0001", 3100m, payerUtin: "UTIN-LK");
+
+        var byReference = await _program.PostAsync<List<CollectionReportDto>>("GetPaymentDetailsQuery", new { PaymentRefNo = "LK-0001", MerchantCode = "OGSS" });
+        Assert.Equal(3100m, Assert.Single(byReference.Data).Amount);
+        var byPayer = await _program.PostAsync<CollectionReportTaxSmartResponseDto>("GetPaymentDetailsByPayerIdQuery", new { PayerUtin = "UTIN-LK", MerchantCode = "OGSS", UserName = "u", Password = "p" });
+        Assert.Equal("LK-0001", Assert.Single(byPayer.Data.CollectionReportDetails).PaymentRefNumber);
+        var total = await _program.PostAsync<List<CollectionReportDto>>("GetTotalPaymentQuery", new { TaxAgentUtin = "UTIN-LK", PayerType = "AG" });
+        Assert.Equal(3100m, Assert.Single(total.Data).Amount);
+        var pulled = await _program.PostAsync<List<PullResponseDto>>("GetPullCollectionReportQuery", new { BankCode = "P001", StartDate = DateTime.Now.AddDays(-1), EndDate = DateTime.Now.AddDays(1) });
+        Assert.Contains(pulled.Data, p => p.Amount == 3100m);
+        var external = await _program.PostAsync<PaymentsPulledDto>("GetPaymentsForExternalPartyQuery", new { StartDate = DateTime.Now.AddDays(-1).ToString("s"), EndDate = DateTime.Now.AddDays(1).ToString("s"), PartnerCode = "P1" });
+        Assert.Contains(external.Data.CollectionReportDetails, p => p.PaymentRefNumber == "LK-0001");
+        Assert.False((await _program.PostAsync<List<CollectionReportDto>>("GetPaymentDetailsQuery", new { PaymentRefNo = "NOPE" })).Succeeded);
+    }
+
+    [Fact]
+    public async Task GetPaymentsAutomatic_lists_platform_payments_that_wait_for_their_assessment()
+    {
+        await Notify("AU-0001", 1200m);
+        await _program.ExecuteAsync("UPDATE Collection.CollectionReport SET PlatformCode = 'PLT01' WHERE PaymentRefNumber = 'AU-0001'");
+
+        var pending = await _program.PostAsync<List<GetPaymentAutomaticForCMBSDto>>("GetPaymentsAutomaticQuery", new { PlatformCode = "PLT01", MerchantCode = "OGSS" });
+
+        Assert.Equal(1200m, Assert.Single(pending.Data).Amount);
+    }
+
+    [Fact]
+    public async Task Collection_searches_find_payments_by_payer_and_reference()
+    {
+        await Notify("CS-0001", 4100m);
+
+        var search = await _program.PostAsync<List<CollectionSearchResponseDto>>("GetCollectionSearchQuery", new
+        {
+            StartDate = DateTime.Now.AddDays(-1), EndDate = DateTime.Now.AddDays(1), PayerName = "Adewale", RevenueCodes = new[] { _program.RevenueCode }
+        });
+        Assert.Contains(search.Data, r => r.collectionReport.PaymentRefNumber == "CS-0001" && !r.IsNormalised);
+        var norm = await _program.PostAsync<List<CollectionReportNormDto>>("GetCollectionSearchNormQuery", new { PayerName = "Johnson Adewale", PaymentReferences = new[] { "CS-0001", "NOPE" } });
+        Assert.Equal(("Payment found", "Payment not found"), (norm.Data[0].StatusMessage, norm.Data[1].StatusMessage));
+        Assert.Null((await _program.PostAsync<List<CollectionSearchResponseDto>>("GetCollectionSearchQuery", new
+        {
+            StartDate = DateTime.Now.AddDays(-1), EndDate = DateTime.Now.AddDays(1), PayerName = "Adewale", RevenueCodes = new[] { "NOPE" }
+        })).Data);
+    }
+
+    [Fact]
+    public async Task GenerateOnlineReceipt_builds_the_receipt_of_a_stored_payment()
+    {
+        await Notify("OR-0001", 5100m);
+
+        var receipt = await _program.PostAsync<OnlinePaymentDetails>("GenerateOnlineReceiptQuery", new { PaymentRefNo = "OR-0001" });
+
+        Assert.True(receipt.Succeeded, receipt.Message);
+        Assert.Equal((5100m, "PAY01", "receipts/barcodes/OR-0001.png"), (receipt.Data.Amount, receipt.Data.AgencyCode, receipt.Data.BarcodeUrl));
+        Assert.Contains(OutsideServices.OutsideServicesApp.Received, c => c.Service == "barcode" && c.Body.Contains("OR-0001"));
+        Assert.Equal("Request Unsuccessful! Provide valid Payment Ref. No.!", (await _program.PostAsync<OnlinePaymentDetails>("GenerateOnlineReceiptQuery", new { PaymentRefNo = "NOPE" })).Message);
+    }
+}
