@@ -81,10 +81,10 @@ public static class OutsideServicesApp
             var hash = Convert.ToHexStringLower(SHA512.HashData(Encoding.UTF8.GetBytes(assessmentNo + (string)body?["passKey"] + total)));
             var invoice = Invoice(assessmentNo);
             if (invoice == null)
-                return Results.Ok(new { statusCode = "01", message = $"Invoice {assessmentNo} not found" });
+                return Results.Ok(new { statusCode = "0", message = $"Invoice {assessmentNo} not found" });
             if (hash != (string)body!["hash"])
-                return Results.Ok(new { statusCode = "02", message = "Hash does not match" });
-            return Results.Ok(new { statusCode = "00", message = $"Payment of {total} received from {merchantCode} for {assessmentNo}" });
+                return Results.Ok(new { statusCode = "0", message = "Hash does not match" });
+            return Results.Ok(new { statusCode = "1", message = $"Payment of {total} received from {merchantCode} for {assessmentNo}" });
         });
 
         app.MapPost("/webhooks/{endpointName}", async (string endpointName, HttpRequest request) =>

@@ -1,3 +1,4 @@
+using System;
 using Application.Commands;
 using Application.Dtos;
 using Application.Models.Collections;
@@ -38,7 +39,8 @@ namespace Application.MappingProfiles
                 .ForMember(d => d.Address, o => o.MapFrom(s => s.PayerAddress));
             CreateMap<RoadTaxesTransactionsDetailDto, RoadTaxesTransactionDetails>();
             CreateMap<RoadTaxesTransactionDetailsDto, RoadTaxesTransactionDetails>();
-            CreateMap<VehicleOwnershipRequestDto, FRSCVehicleOwnership>();
+            CreateMap<VehicleOwnershipRequestDto, FRSCVehicleOwnership>()
+                .ForMember(d => d.ReceivedOn, o => o.MapFrom(_ => DateTime.Now));
         }
     }
 }
