@@ -17,17 +17,10 @@ public class PaymentJobsTests
 
     public PaymentJobsTests(ProgramFixture program) => _program = program;
 
-    private async Task Notify(string paymentRefNumber, decimal amount, string payerUtin = "", string assessmentNo = "")
-    {
-        await _program.SeedPaymentReferenceDataAsync();
-        var response = await _program.PostAsync<string>("PaymentNotificationCommand", new { CollectionReportDetails = _program.Payment(paymentRefNumber, amount, payerUtin: payerUtin, assessmentNo: assessmentNo) });
-        Assert.True(response.Succeeded, response.Message);
-    }
-
     [Fact]
     public async Task PaymentNotification_stores_the_payment()
     {
-        await Notify("PN-0001", 1500m);
+        await _program.NotifyAsync("PN-0001", 1500m);
 
         Assert.Equal(1500m, await _program.ScalarAsync<decimal>("SELECT Amount FROM Collection.CollectionReport WHERE PaymentRefNumber = 'PN-0001' AND ReceiptNo = 'RCT-PN-0001'"));
     }
@@ -35,7 +28,7 @@ public class PaymentJobsTests
     [Fact]
     public async Task A_repeated_notification_updates_the_payer_but_not_the_amount_and_a_reused_receipt_is_numbered_on()
     {
-        await Notify("PN-0002", 1600m);
+        await _program.NotifyAsync("PN-0002", 1600m);
 
         var repeated = _program.Payment("PN-0002", 9999m);
         repeated["PayerName"] = "Adewale J. Johnson";
@@ -149,7 +142,7 @@ public class PaymentJobsTests
     [Fact]
     public async Task Verification_jobs_find_a_stored_payment_by_its_reference()
     {
-        await Notify("VF-0001", 2500m, payerUtin: "UTIN-VF");
+        await _program.NotifyAsync("VF-0001", 2500m, payerUtin: "UTIN-VF");
 
         var verify = await _program.PostAsync<List<PaymentDetails>>("VerifyPaymentQuery", new { PaymentRefNo = "VF-0001" });
         Assert.Equal(2500m, Assert.Single(verify.Data).Amount);
@@ -168,7 +161,7 @@ public class PaymentJobsTests
     [Fact]
     public async Task Payment_lookups_find_stored_payments_by_reference_payer_bank_and_period()
     {
-        await Notify("LK-0001", 3100m, payerUtin: "UTIN-LK");
+        await _program.NotifyAsync("LK-0001", 3100m, payerUtin: "UTIN-LK");
 
         var byReference = await _program.PostAsync<List<CollectionReportDto>>("GetPaymentDetailsQuery", new { PaymentRefNo = "LK-0001", MerchantCode = "OGSS" });
         Assert.Equal(3100m, Assert.Single(byReference.Data).Amount);
@@ -186,7 +179,7 @@ public class PaymentJobsTests
     [Fact]
     public async Task GetPaymentsAutomatic_lists_platform_payments_that_wait_for_their_assessment()
     {
-        await Notify("AU-0001", 1200m);
+        await _program.NotifyAsync("AU-0001", 1200m);
         await _program.ExecuteAsync("UPDATE Collection.CollectionReport SET PlatformCode = 'PLT01' WHERE PaymentRefNumber = 'AU-0001'");
 
         var pending = await _program.PostAsync<List<GetPaymentAutomaticForCMBSDto>>("GetPaymentsAutomaticQuery", new { PlatformCode = "PLT01", MerchantCode = "OGSS" });
@@ -197,7 +190,7 @@ public class PaymentJobsTests
     [Fact]
     public async Task Collection_searches_find_payments_by_payer_and_reference()
     {
-        await Notify("CS-0001", 4100m);
+        await _program.NotifyAsync("CS-0001", 4100m);
 
         var search = await _program.PostAsync<List<CollectionSearchResponseDto>>("GetCollectionSearchQuery", new
         {
@@ -215,7 +208,7 @@ public class PaymentJobsTests
     [Fact]
     public async Task GenerateOnlineReceipt_builds_the_receipt_of_a_stored_payment()
     {
-        await Notify("OR-0001", 5100m);
+        await _program.NotifyAsync("OR-0001", 5100m);
 
         var receipt = await _program.PostAsync<OnlinePaymentDetails>("GenerateOnlineReceiptQuery", new { PaymentRefNo = "OR-0001" });
 

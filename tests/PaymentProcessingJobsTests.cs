@@ -14,13 +14,6 @@ public class PaymentProcessingJobsTests
 
     public PaymentProcessingJobsTests(ProgramFixture program) => _program = program;
 
-    private async Task Notify(string paymentRefNumber, decimal amount, string payerUtin = "", string assessmentNo = "")
-    {
-        await _program.SeedPaymentReferenceDataAsync();
-        var response = await _program.PostAsync<string>("PaymentNotificationCommand", new { CollectionReportDetails = _program.Payment(paymentRefNumber, amount, payerUtin: payerUtin, assessmentNo: assessmentNo) });
-        Assert.True(response.Succeeded, response.Message);
-    }
-
     private static object Split(string paymentRefNumber, decimal amountPaid, params decimal[] amounts) => new
     {
         PaymentRefNumber = paymentRefNumber,
@@ -41,7 +34,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task PaymentSplitting_SendSplittedRecord_and_PrintReceiptLocal_carry_a_part_of_a_payment_to_both_databases()
     {
-        await Notify("SP-0001", 1000m);
+        await _program.NotifyAsync("SP-0001", 1000m);
 
         var split = await _program.PostAsync<string>("PaymentSplittingCommand", Split("SP-0001", 1000m, 600m, 400m));
         Assert.True(split.Succeeded, split.Message);
@@ -61,7 +54,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task ProcessPaymentNormalisation_moves_payments_to_the_payer_named()
     {
-        await Notify("NM-0001", 300m);
+        await _program.NotifyAsync("NM-0001", 300m);
 
         var response = await _program.PostAsync<Response<string>>("ProcessPaymentNormalisationCommand", new
         {
@@ -99,7 +92,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task AssNormOrCreditNote_charges_a_payment_balance_or_records_a_credit_note()
     {
-        await Notify("CN-0001", 500m);
+        await _program.NotifyAsync("CN-0001", 500m);
 
         var charged = await _program.PostAsync<string>("AssNormOrCreditNoteCommand", CreditNote(2, "CN-0001", 200m));
         Assert.True(charged.Succeeded, charged.Message);
@@ -114,7 +107,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task ModifyPayment_applies_an_approved_payer_change_once()
     {
-        await Notify("MP-0001", 400m);
+        await _program.NotifyAsync("MP-0001", 400m);
         await _program.ExecuteAsync("UPDATE Collection.CollectionReport SET IsModificationAllowed = 1, ModificationTypeId = 2 WHERE PaymentRefNumber = @ref", new { @ref = "MP-0001" });
 
         var response = await _program.PostAsync<string>("ModifyPaymentCommand", new { PaymentRefNumber = "MP-0001", PayerName = "Ngozi Eze" });
@@ -127,7 +120,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task ModifyPaymentDetails_corrects_the_payer_and_revenue_of_an_unassessed_payment()
     {
-        await Notify("MD-0001", 450m);
+        await _program.NotifyAsync("MD-0001", 450m);
 
         var response = await _program.PostAsync<string>("ModifyPaymentDetailsCommand", new
         {
@@ -143,7 +136,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task UpdateCollectionAutomatic_sets_the_assessment_through_the_stored_procedure()
     {
-        await Notify("UA-0001", 650m);
+        await _program.NotifyAsync("UA-0001", 650m);
 
         var response = await _program.PostAsync<string>("UpdateCollectionAutomaticCommand", new { PaymentRefNumber = "UA-0001", AssessmentNo = "ASN-UA-1", PayerUtin = "N-451" });
 
@@ -154,7 +147,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task GetAllPaymentsPendingPayersLedgerPush_lists_a_payment_until_PushedToPayersLedgerStatus_marks_it()
     {
-        await Notify("PL-0001", 820m, payerUtin: "N-820");
+        await _program.NotifyAsync("PL-0001", 820m, payerUtin: "N-820");
 
         var pending = await _program.PostAsync<List<CollectionReportDto>>("GetAllPaymentsPendingPayersLedgerPushQuery", new { });
         Assert.True(pending.Succeeded, pending.Message);
@@ -169,7 +162,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task GetAllPaymentsForPdms_lists_a_payment_until_DownloadAllPaymentsUpdate_marks_it()
     {
-        await Notify("PD-0001", 910m);
+        await _program.NotifyAsync("PD-0001", 910m);
 
         var listed = await _program.PostAsync<PDMSCollectionReportDto>("GetAllPaymentsForPdmsQuery", new { IncludeBackLog = false });
         Assert.True(listed.Succeeded, listed.Message);
@@ -185,8 +178,8 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task GetAllPaymentsWithPagination_pages_the_payments_in_the_order_asked()
     {
-        await Notify("PG-0001", 0.5m);
-        await Notify("PG-0002", 99999m);
+        await _program.NotifyAsync("PG-0001", 0.5m);
+        await _program.NotifyAsync("PG-0002", 99999m);
         var total = await _program.ScalarAsync<long>("SELECT COUNT(*) FROM Collection.CollectionReport WHERE MerchantCode = 'OGSS' AND IsReversed = 0");
 
         var cheapest = await _program.PostAsync<PDMSCollectionReportDto>("GetAllPaymentsWithPaginationQuery", new { PageNumber = 1, PageSize = 2, Orderby = "Amount", Direction = "asc" });
@@ -202,7 +195,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task PaymentSplitting_refuses_wrong_totals_a_part_of_zero_an_unknown_payment_and_a_second_request()
     {
-        await Notify("SP-0002", 1000m);
+        await _program.NotifyAsync("SP-0002", 1000m);
 
         Assert.Contains("Payment Amount 1000.00 must be equal to the requested amount 900", (await _program.PostAsync<string>("PaymentSplittingCommand", Split("SP-0002", 900m, 900m))).Message);
         Assert.Contains("must be equal to the requested amount details 700", (await _program.PostAsync<string>("PaymentSplittingCommand", Split("SP-0002", 1000m, 300m, 400m))).Message);
@@ -217,7 +210,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task SendSplittedRecord_and_PrintReceiptLocal_refuse_what_is_missing_or_already_sent()
     {
-        await Notify("SP-0003", 800m);
+        await _program.NotifyAsync("SP-0003", 800m);
         await _program.PostAsync<string>("PaymentSplittingCommand", Split("SP-0003", 800m, 800m));
 
         Assert.Contains("SP-0003-9 - Not Found.", (await _program.PostAsync<string>("SendSplittedRecordCommand", new { PaymentRefNumber = "SP-0003-9" })).Message);
@@ -233,7 +226,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task PrintReceiptLocal_refreshes_an_unsplit_payment_already_in_the_destination_database()
     {
-        await Notify("PR-0001", 350m);
+        await _program.NotifyAsync("PR-0001", 350m);
         Assert.Contains("not found in destination database", (await _program.PostAsync<string>("PrintReceiptLocalCommand", new { PaymentRefNumber = "PR-0001" })).Message);
 
         await _program.ExecuteAsync("INSERT INTO dbo.tblCollectionReport_Valmefen (PaymentRefNumber, Amount, PayerName, CentralDownload) VALUES (@ref, 350, 'Old Name', 'Done')", new { @ref = "PR-0001" }, "ValmefenRevenue");
@@ -246,7 +239,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task ProcessPaymentNormalisation_refuses_a_wrong_count_another_merchant_and_a_payment_normalised_before()
     {
-        await Notify("NM-0002", 300m);
+        await _program.NotifyAsync("NM-0002", 300m);
         Task<Response<Response<string>>> Normalise(string merchant, int count) => _program.PostAsync<Response<string>>("ProcessPaymentNormalisationCommand", new
         {
             Request = new { MerchantCode = merchant, PaymentItemCount = count, CollectionNormaliseItems = new[] { new { PaymentRefNumber = "NM-0002", PayerUtin = "N-778", PayerName = "Kemi Bello", NormalisedBy = "officer" } } }
@@ -263,7 +256,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task AssNormOrCreditNote_refuses_more_than_the_balance_unknown_codes_and_a_used_reference()
     {
-        await Notify("CN-0003", 500m);
+        await _program.NotifyAsync("CN-0003", 500m);
 
         Assert.Contains("Proposed Amount can't be greater than Payment Balance", (await _program.PostAsync<string>("AssNormOrCreditNoteCommand", CreditNote(2, "CN-0003", 500.01m))).Message);
         Assert.Contains("Payment Reference No. Not Found For :- CN-9999", (await _program.PostAsync<string>("AssNormOrCreditNoteCommand", CreditNote(2, "CN-9999", 1m))).Message);
@@ -276,7 +269,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task ModifyPayment_needs_an_approval_of_a_known_type_and_moves_a_revenue_with_its_agency()
     {
-        await Notify("MP-0002", 400m);
+        await _program.NotifyAsync("MP-0002", 400m);
         Task<Response<string>> Modify(object request) => _program.PostAsync<string>("ModifyPaymentCommand", request);
 
         Assert.Equal("Modification is not allowed for this payment", (await Modify(new { PaymentRefNumber = "MP-0002", PayerName = "X" })).Message);
@@ -294,7 +287,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task ModifyPaymentDetails_leaves_assessed_payments_and_unknown_revenues_alone()
     {
-        await Notify("MD-0002", 450m, assessmentNo: "ASN-MD-2");
+        await _program.NotifyAsync("MD-0002", 450m, assessmentNo: "ASN-MD-2");
         object Details(string paymentRefNumber, string revenueCode) => new { PaymentRefNumber = paymentRefNumber, PayerName = "Chidi Obi", RevenueCode = revenueCode, AgencyCode = "PAY01" };
 
         Assert.Equal("Transaction Unsuccessful.", (await _program.PostAsync<string>("ModifyPaymentDetailsCommand", Details("MD-0002", _program.RevenueCode))).Message);
@@ -315,7 +308,7 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task GetAllPaymentsWithPagination_sorts_by_payer_name_when_no_order_is_given()
     {
-        await Notify("PG-0003", 20m);
+        await _program.NotifyAsync("PG-0003", 20m);
         await _program.ExecuteAsync("UPDATE Collection.CollectionReport SET PayerName = 'AAAA First Payer' WHERE PaymentRefNumber = 'PG-0003'");
 
         var page = await _program.PostAsync<PDMSCollectionReportDto>("GetAllPaymentsWithPaginationQuery", new { PageNumber = 1, PageSize = 1 });

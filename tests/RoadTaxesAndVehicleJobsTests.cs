@@ -60,10 +60,8 @@ public class RoadTaxesAndVehicleJobsTests
     [Fact]
     public async Task MoveRecordToRoadTaxesTbl_verifies_the_invoice_with_AutoReg_stores_it_and_notifies_AutoReg()
     {
-        await _program.SeedPaymentReferenceDataAsync();
+        await _program.NotifyAsync("RT-PAY-0001", 25000m, assessmentNo: "ARV-2026-0001");
         await _program.ExecuteAsync("INSERT INTO dbo.RoadTaxesRevenue (RevenueCode, RevenueName, IsActive) VALUES (@code, 'Land Use Charge', 1)", new { code = _program.RevenueCode });
-        var payment = _program.Payment("RT-PAY-0001", 25000m, assessmentNo: "ARV-2026-0001");
-        Assert.True((await _program.PostAsync<string>("PaymentNotificationCommand", new { CollectionReportDetails = payment })).Succeeded);
 
         var moved = await _program.PostAsync<string>("MoveRecordToRoadTaxesTblQuery", new { CustomerId = "ARV-2026-0001" });
 
@@ -165,10 +163,8 @@ public class RoadTaxesAndVehicleJobsTests
     [Fact]
     public async Task MoveRecordToRoadTaxesTbl_and_GetRoadTaxesPaymentDetailsBycustomerId_answer_for_unknown_customers_and_invoices()
     {
-        await _program.SeedPaymentReferenceDataAsync();
+        await _program.NotifyAsync("RT-PAY-0002", 300m, assessmentNo: "ARV-UNKNOWN");
         await _program.ExecuteAsync("INSERT INTO dbo.RoadTaxesRevenue (RevenueCode, RevenueName, IsActive) VALUES (@code, 'Land Use Charge', 1)", new { code = _program.RevenueCode });
-        var payment = _program.Payment("RT-PAY-0002", 300m, assessmentNo: "ARV-UNKNOWN");
-        Assert.True((await _program.PostAsync<string>("PaymentNotificationCommand", new { CollectionReportDetails = payment })).Succeeded);
 
         Assert.Equal("The request does not contain any valid Customer Id.", (await _program.PostAsync<string>("MoveRecordToRoadTaxesTblQuery", new { CustomerId = " " })).Message);
         Assert.Contains("No Record Found For NOBODY", (await _program.PostAsync<string>("MoveRecordToRoadTaxesTblQuery", new { CustomerId = "NOBODY" })).Message);
