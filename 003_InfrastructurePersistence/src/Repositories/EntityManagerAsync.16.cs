@@ -116,14 +116,12 @@ namespace Infrastructure.Persistence.Repositories
                         long previousId = 0;
                         // Takes the row with the highest RevenueId, which is the most recently
                         // inserted revenue, not the one with the largest code. If the table is
-                        // empty, the result is null, and the dereference two lines below throws
-                        // before the null check. The catch block then turns that into the generic
-                        // 500 response.
+                        // empty, the result is null and the loop below does not run.
                         var currentRevenueCode = await _context.CollectionRevenues.OrderByDescending(x => x.RevenueId)
                          .Select(x => new { x.RevenueCode, x.RevenueId }).FirstOrDefaultAsync();
                         decimal generatedRevenueCode = 0;
-                        string id = currentRevenueCode.RevenueCode;
-                        previousId = currentRevenueCode.RevenueId;
+                        string id = currentRevenueCode?.RevenueCode;
+                        previousId = currentRevenueCode?.RevenueId ?? 0;
                         bool foundAlphaNumericCharacters = false;
                         // This loop is used to get the next RevenueCode number where the current 
                         // revenuecode has an alphanumeric character 
@@ -147,6 +145,10 @@ namespace Infrastructure.Persistence.Repositories
                                     // get previous revenue code  
                                     currentRevenueCode = await _context.CollectionRevenues.OrderByDescending(x => x.RevenueId)
                              .Select(x => new { x.RevenueCode, x.RevenueId }).Where(x => x.RevenueId < previousId).FirstOrDefaultAsync();
+                                    if (currentRevenueCode == null)
+                                    {
+                                        break;
+                                    }
                                     previousId = currentRevenueCode.RevenueId;
                                     id = currentRevenueCode.RevenueCode;
                                 }
@@ -154,7 +156,8 @@ namespace Infrastructure.Persistence.Repositories
                             while (foundAlphaNumericCharacters == false);
                         }
 
-                        // If the loop never ran, this keeps the initial 0 and stores the code "0".
+                        // If the loop never ran, or walked back past the first revenue without
+                        // finding a numeric code, this keeps 0 and stores the code "0".
                         // The code derived here replaces generatedCode. The uniqueness check above
                         // was made against generatedCode, not against this value.
                         newCreation.RevenueCode = (generatedRevenueCode).ToString();
