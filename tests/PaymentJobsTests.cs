@@ -77,7 +77,11 @@ public class PaymentJobsTests
 
         var wrongCount = await Send("OGSS", 2, _program.Payment("EXT-BAD-1", 10m, "FRSC"));
         Assert.Equal((false, "Transaction received successfully. Kindly review status details."), (wrongCount.Succeeded, wrongCount.Message));
-        Assert.False((await Send("NOPE", 1, _program.Payment("EXT-BAD-2", 10m, "FRSC"))).Succeeded);
+        var countEntry = Assert.Single(wrongCount.Data.CollectionReports);
+        Assert.Equal(("EXT-BAD-1", "16", "Inconsistent payment record(s) count"), (countEntry.PaymentRefNumber, countEntry.StatusCode, countEntry.StatusMessage));
+        var unknownMerchant = await Send("NOPE", 1, _program.Payment("EXT-BAD-2", 10m, "FRSC"));
+        var merchantEntry = Assert.Single(unknownMerchant.Data.CollectionReports);
+        Assert.Equal(("EXT-BAD-2", "13", "Invalid merchant"), (merchantEntry.PaymentRefNumber, merchantEntry.StatusCode, merchantEntry.StatusMessage));
         var repeated = await Send("OGSS", 2, _program.Payment("EXT-DUP-1", 10m, "FRSC"), _program.Payment("EXT-DUP-1", 10m, "FRSC"));
         Assert.Contains(repeated.Data.CollectionReports, r => r.StatusMessage == "Duplicate Payment Reference Detected:: EXT-DUP-1");
         Assert.Equal(0, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionReport WHERE PaymentRefNumber LIKE 'EXT-BAD-%' OR PaymentRefNumber = 'EXT-DUP-1'"));

@@ -55,8 +55,8 @@ public static class OutsideServicesApp
             var body = await Read(request, "vis");
             var invoice = Invoice((string)body?["invoiceNo"]);
             return invoice == null
-                ? Results.Ok(new { succeeded = false, message = $"Invoice {body?["invoiceNo"]} not found", data = (object)null })
-                : Results.Ok(new { succeeded = true, message = "Invoice found", data = new { amountPaid = (decimal)invoice["amount"] } });
+                ? Results.Ok(new { succeeded = false, message = $"Invoice {body?["invoiceNo"]} not found", statusCode = 404, data = (object)null })
+                : Results.Ok(new { succeeded = true, message = "Invoice found", statusCode = 200, data = new { amountPaid = (decimal)invoice["amount"] } });
         });
 
         app.MapGet("/api/autoreg/invoice/{assessmentNo}/{stateCode}", (string assessmentNo, string stateCode) =>

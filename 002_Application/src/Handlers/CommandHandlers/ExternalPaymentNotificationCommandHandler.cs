@@ -34,7 +34,7 @@ namespace Application.Handlers.CommandHandlers
 
             // When the entity manager returns no per-item results, one is built for each input
             // reference, all carrying the same overall status code and message.
-            if (postNotificationResponse.ResponseObject == null)
+            if (postNotificationResponse.ResponseObject?.CollectionReports?.Any() != true)
             {
                 postNotificationResponse.ResponseObject = new CollectionReportOutput
                 {
