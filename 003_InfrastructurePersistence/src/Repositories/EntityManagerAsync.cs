@@ -690,7 +690,7 @@ namespace Infrastructure.Persistence.Repositories
             for (int i = 0; i < (input.PaymentMethods?.Count() ?? 0); i++)
             {
                 paymentMethodFilter += (string.IsNullOrWhiteSpace(paymentMethodFilter) ? "" : " OR ");
-                paymentMethodFilter += " PaymentMethodCode = {" + queryParameters.Count + "} ";
+                paymentMethodFilter += " a.PaymentMethodCode = {" + queryParameters.Count + "} ";
                 queryParameters.Add(input.PaymentMethods.ElementAt(i));
             }
 
@@ -705,7 +705,7 @@ namespace Infrastructure.Persistence.Repositories
             for (int i = 0; i < (input.Channels?.Count() ?? 0); i++)
             {
                 channelFilter += (string.IsNullOrWhiteSpace(channelFilter) ? "" : " OR ");
-                channelFilter += " ChannelCode = {" + queryParameters.Count + "} ";
+                channelFilter += " a.ChannelCode = {" + queryParameters.Count + "} ";
                 queryParameters.Add(input.Channels.ElementAt(i));
             }
 
@@ -720,7 +720,7 @@ namespace Infrastructure.Persistence.Repositories
             for (int i = 0; i < (input.Providers?.Count() ?? 0); i++)
             {
                 providerFilter += (string.IsNullOrWhiteSpace(providerFilter) ? "" : " OR ");
-                providerFilter += " ColProviderCode = {" + queryParameters.Count + "} ";
+                providerFilter += " a.ColProviderCode = {" + queryParameters.Count + "} ";
                 queryParameters.Add(input.Providers.ElementAt(i));
             }
 
@@ -776,13 +776,11 @@ namespace Infrastructure.Persistence.Repositories
                 return response;
             }
 
-            var revenueFilter = "";
-            foreach (var revAgencyItem in revAgency)
-            {
-                // The ids are written into the IN list as comma-separated numbers, for example
-                // "12,40,41".
-                revenueFilter += (revenueFilter == "" ? "" : ",") + "" + revAgencyItem.ToString() + "";
-            }
+            // The ids are written into the IN lists as comma-separated numbers, for example
+            // "12,40,41": revenue ids go against the report's RevenueId and agency ids against its
+            // AgencyId.
+            var revenueFilter = string.Join(",", revenue);
+            var agencyFilter = string.Join(",", agency);
 
             //End Revenue filter
             string strQuery =
@@ -793,7 +791,7 @@ namespace Infrastructure.Persistence.Repositories
                 LEFT JOIN [Collection].CollectionReportNormalisation AS normal ON a.PaymentRefNumber = normal.PaymentRefNumber
                 WHERE a.IsReversed = 0 AND a.Amount >  0 AND a.PayerName LIKE {2}
                 AND a.PaymentDate >= {0} AND a.PaymentDate <= {1}
-                AND a.RevenueId IN (" + revenueFilter + ")";
+                AND (a.RevenueId IN (" + revenueFilter + ") OR a.AgencyId IN (" + agencyFilter + "))";
             if (!string.IsNullOrWhiteSpace(finalFilter))
                 strQuery += finalFilter;
             var queriedResult = await _context.CollectionReports.FromSqlRaw(strQuery, queryParameters.ToArray())
