@@ -1,5 +1,8 @@
 using Application;
 using Application.Dtos;
+using Application.Queries;
+using MediatR;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Tests;
@@ -148,6 +151,7 @@ public class AgencyRevenueBankJobsTests
         Assert.Equal(new[] { payerCode }, await Codes("GetAllRevenueByAgencyIdForPaymentsQuery", new { AgencyId = agency.Id, Mode = 1 }));
         Assert.Equal(new[] { billCode }, await Codes("GetAllRevenueByAgencyIdForPaymentsQuery", new { AgencyId = agency.Id, Mode = 2 }));
         Assert.Equal(new[] { payeCode }, await Codes("GetAllRevenueByAgencyIdForPaymentsQuery", new { AgencyId = agency.Id, Mode = 4 }));
+        Assert.False((await _program.PostAsync<List<CollectionRevenueDto>>("GetAllRevenueByAgencyIdForPaymentsQuery", new { AgencyId = 999999, Mode = 1 })).Succeeded);
         Assert.Equal(new[] { payerCode, payeCode }, await Codes("GetAllRevenueByAgencyIdQuery", new { AgencyId = agency.Id, InvoicePurpose = true }));
         Assert.Equal("The request does not contain any valid Agency Id. Kindly check and try again.",
             (await _program.PostAsync<List<CollectionRevenueDto>>("GetAllRevenueByAgencyIdQuery", new { AgencyId = 0 })).Message);
@@ -184,6 +188,9 @@ public class AgencyRevenueBankJobsTests
         Assert.Equal(new[] { "B100-01", "B100-02" }, withBranches.Data.Where(b => b.BankCode == "B100").Select(b => b.BranchCode).ToArray());
         var branches = await _program.PostAsync<List<CollectionBankBranchDto>>("GetAllIGRBanksBranchQuery", new { BankCode = "B100" });
         Assert.Equal("Alpha Ikeja", Assert.Single(branches.Data).BranchName);
+        using var scope = _program.Factory.Services.CreateScope();
+        var behaviors = scope.ServiceProvider.GetServices<IPipelineBehavior<GetAllIGRBanksQuery, Response<List<CollectionBankDto>>>>().Select(b => b.GetType().Name).ToList();
+        Assert.Equal(behaviors.Distinct(), behaviors);
         Assert.Equal("The request does not contain any valid Bank Code. Kindly check and try again.",
             (await _program.PostAsync<List<CollectionBankBranchDto>>("GetAllIGRBanksBranchQuery", new { BankCode = "" })).Message);
     }

@@ -200,13 +200,15 @@ public class PaymentJobsTests
         {
             StartDate = DateTime.Now.AddDays(-1), EndDate = DateTime.Now.AddDays(1), PayerName = "Adewale", RevenueCodes = new[] { _program.RevenueCode }
         });
+        Assert.True(search.Succeeded, search.Message);
         Assert.Contains(search.Data, r => r.collectionReport.PaymentRefNumber == "CS-0001" && !r.IsNormalised);
         var norm = await _program.PostAsync<List<CollectionReportNormDto>>("GetCollectionSearchNormQuery", new { PayerName = "Johnson Adewale", PaymentReferences = new[] { "CS-0001", "NOPE" } });
         Assert.Equal(("Payment found", "Payment not found"), (norm.Data[0].StatusMessage, norm.Data[1].StatusMessage));
-        Assert.Null((await _program.PostAsync<List<CollectionSearchResponseDto>>("GetCollectionSearchQuery", new
+        var unknown = await _program.PostAsync<List<CollectionSearchResponseDto>>("GetCollectionSearchQuery", new
         {
             StartDate = DateTime.Now.AddDays(-1), EndDate = DateTime.Now.AddDays(1), PayerName = "Adewale", RevenueCodes = new[] { "NOPE" }
-        })).Data);
+        });
+        Assert.Equal((false, "Invalid Revenue/Agency Code(s)", null), (unknown.Succeeded, unknown.Message, unknown.Data));
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using Application.Behaviors;
 using FluentValidation;
-using MediatR;
 using MediatR.Pipeline;
 using Microsoft.Extensions.DependencyInjection;
 using System.Reflection;
@@ -31,16 +30,11 @@ namespace Application
                 config.AddOpenBehavior(typeof(TransactionBehavior<,>)); // Registering the transaction behavior
             });
             services.AddAutoMapper(Assembly.GetExecutingAssembly());
-            services.AddTransient(typeof(IPipelineBehavior<,>), typeof(LoggingBehavior<,>));
-            services.AddTransient(typeof(IPipelineBehavior<,>), typeof(TransactionBehavior<,>)); // Registering the transaction behavior
 
             // Open generic handler, so a failing handler of any request and response type reaches
             // the global exception handler.
             services.AddTransient(typeof(IRequestExceptionHandler<,,>), typeof(GlobalRequestExceptionHandler<,,>));
 
-            //Register Validation Behaviour
-            //Order of Registration is equal to Order of Execution. In this eample: LoggingBehavior executed first, then ValidationBehavior
-            services.AddTransient(typeof(IPipelineBehavior<,>), typeof(ValidationBehavior<,>));
             // Lets application services read the current HTTP request.
             services.AddHttpContextAccessor();
         }

@@ -7,8 +7,7 @@ namespace Application.Behaviors
 {
     /// <summary>
     /// Runs the handler inside one database transaction that is committed when it returns. A
-    /// transaction already open, as when this behavior runs a second time in the pipeline, is used
-    /// as it is.
+    /// transaction already open is used as it is.
     /// </summary>
     public class TransactionBehavior<TRequest, TResponse> : IPipelineBehavior<TRequest, TResponse> where TRequest : notnull
     {

@@ -19,7 +19,6 @@ namespace Application.Dtos
         /// The enum value is bound by name or by number.
         /// </summary>
         [Required]
-        [MaxLength(10)]
         public AgencyRevenueCreationModeEnum Mode { get; set; }
         [MaxLength(50)]
         public string ShortName { get; set; }

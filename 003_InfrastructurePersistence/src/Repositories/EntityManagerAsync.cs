@@ -841,6 +841,7 @@ namespace Infrastructure.Persistence.Repositories
             }
             // Results are returned newest payment first.
             collectionSearchResultList = collectionSearchResultList.OrderByDescending(x => x.collectionReport.PaymentDate).ToList();
+            response.Succeeded = true;
             response.Data = collectionSearchResultList;
             return response;
         }

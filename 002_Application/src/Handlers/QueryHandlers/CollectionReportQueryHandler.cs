@@ -413,7 +413,7 @@ namespace Application.Handlers.QueryHandlers
     }
 
     /// <summary>
-    /// Lists revenue heads for an agency for payments. This handler never checks Succeeded.
+    /// Lists revenue heads for an agency for payments.
     /// </summary>
     public class GetAllRevenueByAgencyIdForPaymentsHandler : IHandlerWrapper<GetAllRevenueByAgencyIdForPaymentsQuery, List<CollectionRevenueDto>>
     {
@@ -425,10 +425,8 @@ namespace Application.Handlers.QueryHandlers
         public async Task<Response<List<CollectionRevenueDto>>> Handle(GetAllRevenueByAgencyIdForPaymentsQuery request, CancellationToken cancellationToken)
         {
             var pc = await _entityManager.GetAllRevenueByAgencyIdForPaymentsAsync(request, cancellationToken);
-            // The flag is always true here, whatever the entity manager reported. The message is
-            // passed through unprefixed, so a caller can only detect a failure from the message
-            // text or from null data.
-            return new Response<List<CollectionRevenueDto>>(pc.Data, true, pc.Message);
+            // The entity manager's flag and message are passed through unprefixed.
+            return new Response<List<CollectionRevenueDto>>(pc.Data, pc.Succeeded, pc.Message);
         }
     }
 

@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 namespace Application.Handlers.QueryHandlers.Collections
 {
     /// <summary>
-    /// Reports success for every result, so a failed search reaches the caller marked successful.
+    /// Passes on the search's success flag; a failed search keeps the entity manager's message.
     /// </summary>
     public class GetCollectionSearchHandler : IHandlerWrapper<GetCollectionSearchQuery, List<CollectionSearchResponseDto>>
     {
@@ -27,8 +27,7 @@ namespace Application.Handlers.QueryHandlers.Collections
         {
             var result = await _entityManager.GetCollectionSearch(request, cancellationToken);
 
-            // The manager's success flag and message are dropped; only its data is kept.
-            return new Response<List<CollectionSearchResponseDto>>(result.Data, true, "Successful.");
+            return new Response<List<CollectionSearchResponseDto>>(result.Data, result.Succeeded, result.Succeeded ? "Successful." : result.Message);
         }
     }
 }
