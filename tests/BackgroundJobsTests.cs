@@ -5,6 +5,7 @@ using Infrastructure.Shared.Helpers;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using OutsideServices;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Tests;
@@ -47,6 +48,8 @@ public class BackgroundJobsTests
 
     private Task<int> StatusOf(Guid id) => _program.ScalarAsync<int>("SELECT Status FROM Webhooks.OutboxMessages WHERE Id = @id", new { id });
 
+    private Task<string> PayloadOf(Guid id) => _program.ScalarAsync<string>("SELECT Payload FROM Webhooks.OutboxMessages WHERE Id = @id", new { id });
+
     [Fact]
     public async Task ProcessOutboxDispatched_delivers_a_pending_notification_to_its_subscriber()
     {
@@ -57,7 +60,9 @@ public class BackgroundJobsTests
 
         Assert.Equal((int)OutboxStatus.Processed, await StatusOf(message));
         Assert.Equal("{\"received\":\"payments\"}", await _program.ScalarAsync<string>("SELECT ResponseJson FROM Webhooks.OutboxMessages WHERE Id = @message AND ResponseStatusCode = 200 AND Success = 1", new { message }));
-        Assert.Contains(OutsideServicesApp.Received, c => c.Service == "webhook" && c.Path == "/webhooks/payments" && c.Body.Contains(message.ToString()));
+        var delivered = Assert.Single(OutsideServicesApp.Received, c => c.Service == "webhook" && c.Path == "/webhooks/payments" && c.Body.Contains(message.ToString()));
+        Assert.Equal($"{{\"paymentRefNumber\":\"{message}\"}}", (string)JsonNode.Parse(delivered.Body)!["Payload"]);
+        Assert.Equal($"{{\"paymentRefNumber\":\"{message}\"}}", await PayloadOf(message));
     }
 
     [Fact]
@@ -71,11 +76,12 @@ public class BackgroundJobsTests
         var otherEvent = await Outbox(subscription, "payment.other");
 
         await Run<IWebhookDispatcher>(d => d.ImmediateDispatchedAsync("payment.rules", (object)null, CancellationToken.None));
+        await Run<IWebhookDispatcher>(d => d.ImmediateDispatchedAsync("payment.rules", (object)null, CancellationToken.None));
 
         Assert.Equal((int)OutboxStatus.Processed, await StatusOf(pending));
         Assert.Equal((int)OutboxStatus.Processed, await StatusOf(due));
         Assert.Equal((int)OutboxStatus.Failed, await StatusOf(notYetDue));
-        Assert.Contains(OutsideServicesApp.Received, c => c.Service == "webhook" && c.Body.Contains(resend.ToString()));
+        Assert.Single(OutsideServicesApp.Received, c => c.Service == "webhook" && c.Body.Contains(resend.ToString()));
         Assert.Equal((int)OutboxStatus.Pending, await StatusOf(otherEvent));
     }
 
@@ -84,8 +90,10 @@ public class BackgroundJobsTests
     {
         var subscription = await Subscribe("payment.unreachable", "not-an-absolute-url");
         var first = await Outbox(subscription, "payment.unreachable");
-        var last = await Outbox(subscription, "payment.unreachable", retryCount: 2);
+        var last = await Outbox(subscription, "payment.unreachable", retryCount: 2, nextAttemptTime: DateTime.UtcNow.AddMinutes(-1));
 
+        // The second run finds the first row not yet due and the last row finished.
+        await Run<IWebhookDispatcher>(d => d.ImmediateDispatchedAsync("payment.unreachable", (object)null, CancellationToken.None));
         await Run<IWebhookDispatcher>(d => d.ImmediateDispatchedAsync("payment.unreachable", (object)null, CancellationToken.None));
         await _program.ExecuteAsync("UPDATE Webhooks.Subscription SET IsActive = 0 WHERE Id = @subscription", new { subscription });
 
@@ -93,8 +101,9 @@ public class BackgroundJobsTests
         Assert.Equal(1, await _program.ScalarAsync<int>("SELECT RetryCount FROM Webhooks.OutboxMessages WHERE Id = @first AND ErrorMessage IS NOT NULL", new { first }));
         var nextAttempt = await _program.ScalarAsync<DateTime>("SELECT NextAttemptTime FROM Webhooks.OutboxMessages WHERE Id = @first", new { first });
         Assert.InRange(nextAttempt, DateTime.UtcNow.AddSeconds(1), DateTime.UtcNow.AddSeconds(6));
+        Assert.Equal($"{{\"paymentRefNumber\":\"{first}\"}}", await PayloadOf(first));
         Assert.Equal((int)OutboxStatus.Failed, await StatusOf(last));
-        Assert.False(await _program.ScalarAsync<bool>("SELECT Success FROM Webhooks.OutboxMessages WHERE Id = @last AND RetryCount = 3", new { last }));
+        Assert.Equal(3, await _program.ScalarAsync<int>("SELECT RetryCount FROM Webhooks.OutboxMessages WHERE Id = @last AND Success = 0", new { last }));
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-using System.Net.Http.Json;
+using System.Text;
 using System.Text.Json;
 using Application.Interfaces.Webhook;
 using Domain.Entities.Webhook;
@@ -100,10 +100,11 @@ public class WebhookDispatcher : IWebhookDispatcher
 
     private async Task<List<WebhookOutbox>> GetPendingNotificationAsync(string webhookSubscriptionId, string eventType, CancellationToken cancellationToken)
     {
-        // Rows flagged Resend are picked up whatever their Status, including Processed or Failed
-        // with a future NextAttemptTime.
+        // Pending rows wait for their NextAttemptTime, if they have one. Rows flagged Resend are
+        // picked up whatever their Status, including Processed or Failed with a future
+        // NextAttemptTime.
         return await _context.WebhookOutboxes
-            .Where(o => (o.Status == OutboxStatus.Pending || o.Action == OutboxAction.Resend ||
+            .Where(o => ((o.Status == OutboxStatus.Pending && (o.NextAttemptTime == null || o.NextAttemptTime <= DateTime.UtcNow)) || o.Action == OutboxAction.Resend ||
                    (o.Status == OutboxStatus.Failed && o.NextAttemptTime <= DateTime.UtcNow)) &&
                    o.WebhookSubscriptionId.ToString() == webhookSubscriptionId && o.EventType == eventType)
             .OrderBy(o => o.CreatedAt)
@@ -152,20 +153,19 @@ public class WebhookDispatcher : IWebhookDispatcher
 
             var jsonPayload = JsonSerializer.Serialize(webhookpayload);
 
-            // PostAsJsonAsync serializes the already-serialized string again, so the body is a
-            // JSON string literal containing the payload JSON.
             var response = await _resiliencePolicy.ExecuteAsync(async () =>
-                await httpClient.PostAsJsonAsync(
+                await httpClient.PostAsync(
                     message.DestinationUrl,
-                    jsonPayload,
+                    new StringContent(jsonPayload, Encoding.UTF8, "application/json"),
                     cancellationToken));
 
             // Throws for a final non-2xx response so that case takes the same retry path as
             // transport errors.
             response.EnsureSuccessStatusCode();
-            // Passing jsonPayload here re-serializes the string, so the stored Payload becomes the
-            // wrapper envelope encoded as a JSON string, not the original Payload.
-            await UpdateDeliveryAttemptsAsync(message, jsonPayload, OutboxStatus.Processed, response, cancellationToken);
+            // The stored Payload is kept as it is, and a delivered resend is not sent again.
+            if (message.Action == OutboxAction.Resend)
+                message.Action = OutboxAction.New;
+            await UpdateDeliveryAttemptsAsync(message, null, OutboxStatus.Processed, response, cancellationToken);
 
             _logger.LogInformation("Successfully sent webhook to {Url}", message.DestinationUrl);
         }
@@ -182,9 +182,8 @@ public class WebhookDispatcher : IWebhookDispatcher
             var jsonPayload = JsonSerializer.Serialize(webhookpayload);
 
             _logger.LogError(ex, "Webhook failed for {Url}", message.DestinationUrl);
-            // Uses the request's token, so a cancellation during send can also cancel the failure
-            // save.
-            await HandleRetryAsync(message, jsonPayload, ex, cancellationToken);
+            // The failure is saved even when the send was cancelled, so the row leaves Processing.
+            await HandleRetryAsync(message, jsonPayload, ex, CancellationToken.None);
         }
     }
 
@@ -289,20 +288,17 @@ public class WebhookDispatcher : IWebhookDispatcher
         message.ErrorMessage = ex.Message;
         message.ResponseStatusCode = null;
         message.ResponseJson = null;
-        // Overwrites Payload with the serialized envelope, so the next attempt wraps that envelope
-        // again and the stored payload nests deeper on each failure.
-        message.Payload = JsonSerializer.Serialize(jsonPayload); 
 
         if (message.RetryCount >= _appSettings.WebHookMaxRetryAttempts)
         {
+            // With no next attempt time the row is not picked up again.
             message.Status = OutboxStatus.Failed;
+            message.NextAttemptTime = null;
             message.Success = false;
             _logger.LogError("Webhook permanently failed after {Retries} attempts: {Url}", message.RetryCount, message.DestinationUrl);
         }
         else
         {
-            // Pending rows are selected regardless of NextAttemptTime, so this delay is only kept
-            // for rows marked Failed.
             message.NextAttemptTime = DateTime.UtcNow + CalculateDelay(message.RetryCount);
             message.Status = OutboxStatus.Pending;
             _logger.LogWarning("Webhook scheduled for retry {RetryCount} at {NextAttempt}: {Url}", message.RetryCount, message.NextAttemptTime, message.DestinationUrl);
