@@ -26,6 +26,21 @@ public class PaymentJobsTests
     }
 
     [Fact]
+    public async Task PaymentNotification_refuses_an_unhandled_provider_code_and_a_disabled_revenue()
+    {
+        await _program.SeedPaymentReferenceDataAsync();
+        var disabled = await _program.PostAsync<RevenueResponseDto>("CreateRevenueCommand", new { AgencyCode = "PAY01", RevenueName = "Closed Levy", Mode = "Traditional", IsExternalParty = true });
+        await _program.ExecuteAsync("UPDATE Collection.CollectionRevenue SET IsActive = 0 WHERE RevenueCode = @code", new { code = disabled.Data.RevenueCode });
+        var onDisabledRevenue = _program.Payment("PN-0005", 100m);
+        onDisabledRevenue["RevenueCode"] = disabled.Data.RevenueCode;
+
+        Assert.False((await _program.PostAsync<string>("PaymentNotificationCommand", new { CollectionReportDetails = _program.Payment("PN-0004", 100m, providerCode: "7") })).Succeeded);
+        var refused = await _program.PostAsync<string>("PaymentNotificationCommand", new { CollectionReportDetails = onDisabledRevenue });
+        Assert.Equal((false, "Payment Item/Revenue has been disabled"), (refused.Succeeded, refused.Message));
+        Assert.Equal(0, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionReport WHERE PaymentRefNumber IN ('PN-0004', 'PN-0005')"));
+    }
+
+    [Fact]
     public async Task A_repeated_notification_updates_the_payer_but_not_the_amount_and_a_reused_receipt_is_numbered_on()
     {
         await _program.NotifyAsync("PN-0002", 1600m);
@@ -52,15 +67,18 @@ public class PaymentJobsTests
         });
         Assert.True(dmv.Succeeded, dmv.Message);
 
+        var newBranch = _program.Payment("EXT-FRSC-2", 900m, "FRSC");
+        newBranch["BranchCode"] = "P001-77";
         var frsc = await _program.PostAsync<CollectionReportOutput>("ExternalPaymentNotificationCommand", new
         {
             CollectionReportInputDetails = new
             {
                 MerchantCode = "OGSS", ColProviderCode = "FRSC", CollectionReportCount = 2,
-                CollectionReports = new[] { _program.Payment("EXT-FRSC-1", 800m, "FRSC"), _program.Payment("EXT-FRSC-2", 900m, "FRSC") }
+                CollectionReports = new[] { _program.Payment("EXT-FRSC-1", 800m, "FRSC"), newBranch }
             }
         });
         Assert.True(frsc.Succeeded, frsc.Message);
+        Assert.Equal(1, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionReport r JOIN Collection.CollectionBankBranch b ON b.BranchId = r.BranchId WHERE r.PaymentRefNumber = 'EXT-FRSC-2' AND b.BranchCode = 'P001-77'"));
         Assert.All(frsc.Data.CollectionReports, r => Assert.Equal("00", r.StatusCode));
         Assert.Equal(3, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionReport WHERE PaymentRefNumber IN ('EXT-DMV-1', 'EXT-FRSC-1', 'EXT-FRSC-2')"));
     }
@@ -84,6 +102,18 @@ public class PaymentJobsTests
         Assert.Equal(("EXT-BAD-2", "13", "Invalid merchant"), (merchantEntry.PaymentRefNumber, merchantEntry.StatusCode, merchantEntry.StatusMessage));
         var repeated = await Send("OGSS", 2, _program.Payment("EXT-DUP-1", 10m, "FRSC"), _program.Payment("EXT-DUP-1", 10m, "FRSC"));
         Assert.Contains(repeated.Data.CollectionReports, r => r.StatusMessage == "Duplicate Payment Reference Detected:: EXT-DUP-1");
+        var unconfigured = _program.Payment("EXT-DUP-2", 10m, "FRSC");
+        unconfigured["RevenueCode"] = "UNSET";
+        await Send("OGSS", 2, unconfigured, unconfigured);
+        Assert.Equal(4, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionReportException WHERE PaymentRefNumber = 'EXT-DUP-2'"));
+        var badChannel = _program.Payment("EXT-BAD-3", 10m);
+        badChannel["ChannelCode"] = "NOPE";
+        var dmv = await _program.PostAsync<CollectionReportOutput>("ExternalPaymentNotificationCommand", new
+        {
+            CollectionReportInputDetails = new { MerchantCode = "OGSS", ColProviderCode = "DMV", CollectionReportCount = 2, CollectionReports = new[] { badChannel, _program.Payment("EXT-DMV-2", 10m) } }
+        });
+        Assert.False(dmv.Succeeded);
+        Assert.Equal(new[] { "Unknown Provider/Channel details", "Operation Successful" }, dmv.Data.CollectionReports.Select(r => r.StatusMessage));
         Assert.Equal(0, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionReport WHERE PaymentRefNumber LIKE 'EXT-BAD-%' OR PaymentRefNumber = 'EXT-DUP-1'"));
     }
 
@@ -92,34 +122,36 @@ public class PaymentJobsTests
     {
         await _program.SeedPaymentReferenceDataAsync();
         await _program.ExecuteAsync("UPDATE Collection.CollectionRevenue SET MinimunAmount = 100, PayerValidationRequired = 1 WHERE RevenueCode = @code", new { code = _program.RevenueCode });
+        Task<Response<CollectionReportOutput>> Validate(params object[] requests) => _program.PostAsync<CollectionReportOutput>("PaymentNotificationRestrictionCommand", new
+        {
+            CollectionValidationRequest = new { merchantCode = "OGSS", colProviderCode = "RSTR", collectionReportValidationCount = requests.Length, CollectionReportValidationRequests = requests }
+        });
         try
         {
-            var response = await _program.PostAsync<CollectionReportOutput>("PaymentNotificationRestrictionCommand", new
-            {
-                CollectionValidationRequest = new
-                {
-                    merchantCode = "OGSS", colProviderCode = "RSTR", collectionReportValidationCount = 4,
-                    CollectionReportValidationRequests = new[]
-                    {
-                        new { PaymentRefNumber = "RS-OK", Amount = 500m, RevenueCode = _program.RevenueCode, PayerId = "UTIN-9" },
-                        new { PaymentRefNumber = "RS-MIN", Amount = 50m, RevenueCode = _program.RevenueCode, PayerId = "UTIN-9" },
-                        new { PaymentRefNumber = "RS-MAX", Amount = 6000m, RevenueCode = _program.RevenueCode, PayerId = "UTIN-9" },
-                        new { PaymentRefNumber = "RS-PAYER", Amount = 500m, RevenueCode = _program.RevenueCode, PayerId = "" }
-                    }
-                }
-            });
+            var response = await Validate(
+                new { PaymentRefNumber = "RS-OK", Amount = 500m, RevenueCode = _program.RevenueCode, PayerId = "UTIN-9" },
+                new { PaymentRefNumber = "RS-MIN", Amount = 50m, RevenueCode = _program.RevenueCode, PayerId = "UTIN-9" },
+                new { PaymentRefNumber = "RS-MAX", Amount = 6000m, RevenueCode = _program.RevenueCode, PayerId = "UTIN-9" },
+                new { PaymentRefNumber = "RS-PAYER", Amount = 500m, RevenueCode = _program.RevenueCode, PayerId = "" });
 
             var status = response.Data.CollectionReports.ToDictionary(r => r.PaymentRefNumber, r => r.StatusCode);
             Assert.Equal("00", status["RS-OK"]);
             Assert.Equal("28", status["RS-MIN"]);
-            Assert.Equal("27", status["RS-MAX"]);
+            Assert.Equal("26", status["RS-MAX"]);
             Assert.Equal("08", status["RS-PAYER"]);
             Assert.False(response.Succeeded);
             Assert.Equal(4, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionRestrictionValidationLog WHERE PaymentRefNumber LIKE 'RS-%'"));
+
+            await _program.ExecuteAsync("UPDATE Collection.CollectionRevenue SET PayerValidationRequired = 0 WHERE RevenueCode = @code", new { code = _program.RevenueCode });
+            await _program.ExecuteAsync("UPDATE Collection.CollectionProvider SET GlobalRestrictionAmount = 1000000 WHERE ColProviderCode = 'RSTR'");
+            var limits = await Validate(new { PaymentRefNumber = "RG-ONCE", Amount = 6000m, RevenueCode = _program.RevenueCode, PayerId = "" },
+                new { PaymentRefNumber = "RG-GLOBAL", Amount = 1000001m, RevenueCode = _program.RevenueCode, PayerId = "" });
+            Assert.Equal(new[] { "27", "25" }, limits.Data.CollectionReports.Select(r => r.StatusCode));
         }
         finally
         {
             await _program.ExecuteAsync("UPDATE Collection.CollectionRevenue SET MinimunAmount = NULL, PayerValidationRequired = 0 WHERE RevenueCode = @code", new { code = _program.RevenueCode });
+            await _program.ExecuteAsync("UPDATE Collection.CollectionProvider SET GlobalRestrictionAmount = 0 WHERE ColProviderCode = 'RSTR'");
         }
     }
 
@@ -169,14 +201,17 @@ public class PaymentJobsTests
 
         var byReference = await _program.PostAsync<List<CollectionReportDto>>("GetPaymentDetailsQuery", new { PaymentRefNo = "LK-0001", MerchantCode = "OGSS" });
         Assert.Equal(3100m, Assert.Single(byReference.Data).Amount);
+        Assert.False((await _program.PostAsync<List<CollectionReportDto>>("GetPaymentDetailsQuery", new { PaymentRefNo = "LK-0001", BankCode = "000" })).Succeeded);
+        Assert.False((await _program.PostAsync<List<CollectionReportDto>>("GetPaymentDetailsQuery", new { PaymentRefNo = "LK-0001", FromDate = DateTimeOffset.Now.AddDays(1) })).Succeeded);
         var byPayer = await _program.PostAsync<CollectionReportTaxSmartResponseDto>("GetPaymentDetailsByPayerIdQuery", new { PayerUtin = "UTIN-LK", MerchantCode = "OGSS", UserName = "u", Password = "p" });
-        Assert.Equal("LK-0001", Assert.Single(byPayer.Data.CollectionReportDetails).PaymentRefNumber);
+        var payerRecord = Assert.Single(byPayer.Data.CollectionReportDetails);
+        Assert.Equal(("LK-0001", "RCT-LK-0001", "Adewale Johnson"), (payerRecord.PaymentRefNumber, payerRecord.ReceiptNo, payerRecord.PayerName));
         var total = await _program.PostAsync<List<CollectionReportDto>>("GetTotalPaymentQuery", new { TaxAgentUtin = "UTIN-LK", PayerType = "AG" });
         Assert.Equal(3100m, Assert.Single(total.Data).Amount);
         var pulled = await _program.PostAsync<List<PullResponseDto>>("GetPullCollectionReportQuery", new { BankCode = "P001", StartDate = DateTime.Now.AddDays(-1), EndDate = DateTime.Now.AddDays(1) });
         Assert.Contains(pulled.Data, p => p.Amount == 3100m);
         var external = await _program.PostAsync<PaymentsPulledDto>("GetPaymentsForExternalPartyQuery", new { StartDate = DateTime.Now.AddDays(-1).ToString("s"), EndDate = DateTime.Now.AddDays(1).ToString("s"), PartnerCode = "P1" });
-        Assert.Contains(external.Data.CollectionReportDetails, p => p.PaymentRefNumber == "LK-0001");
+        Assert.Contains(external.Data.CollectionReportDetails, p => p.PaymentRefNumber == "LK-0001" && p.PayerUtin == "UTIN-LK");
         Assert.False((await _program.PostAsync<List<CollectionReportDto>>("GetPaymentDetailsQuery", new { PaymentRefNo = "NOPE" })).Succeeded);
     }
 
@@ -195,6 +230,7 @@ public class PaymentJobsTests
     public async Task Collection_searches_find_payments_by_payer_and_reference()
     {
         await _program.NotifyAsync("CS-0001", 4100m);
+        await _program.NotifyAsync("CS-0002", 4200m, payerUtin: "UTIN-CS");
 
         var search = await _program.PostAsync<List<CollectionSearchResponseDto>>("GetCollectionSearchQuery", new
         {
@@ -202,8 +238,9 @@ public class PaymentJobsTests
         });
         Assert.True(search.Succeeded, search.Message);
         Assert.Contains(search.Data, r => r.collectionReport.PaymentRefNumber == "CS-0001" && !r.IsNormalised);
-        var norm = await _program.PostAsync<List<CollectionReportNormDto>>("GetCollectionSearchNormQuery", new { PayerName = "Johnson Adewale", PaymentReferences = new[] { "CS-0001", "NOPE" } });
+        var norm = await _program.PostAsync<List<CollectionReportNormDto>>("GetCollectionSearchNormQuery", new { PayerName = "Johnson Adewale", PaymentReferences = new[] { "CS-0001", "NOPE", "CS-0002" } });
         Assert.Equal(("Payment found", "Payment not found"), (norm.Data[0].StatusMessage, norm.Data[1].StatusMessage));
+        Assert.StartsWith("Payment already normalised", norm.Data[2].StatusMessage);
         var unknown = await _program.PostAsync<List<CollectionSearchResponseDto>>("GetCollectionSearchQuery", new
         {
             StartDate = DateTime.Now.AddDays(-1), EndDate = DateTime.Now.AddDays(1), PayerName = "Adewale", RevenueCodes = new[] { "NOPE" }

@@ -35,6 +35,7 @@ public class PaymentProcessingJobsTests
     public async Task PaymentSplitting_SendSplittedRecord_and_PrintReceiptLocal_carry_a_part_of_a_payment_to_both_databases()
     {
         await _program.NotifyAsync("SP-0001", 1000m);
+        await _program.ExecuteAsync("UPDATE Collection.CollectionReport SET TelephoneNumber = '08035550001', DepositSlipNumber = 'DS-0001' WHERE PaymentRefNumber = 'SP-0001'");
 
         var split = await _program.PostAsync<string>("PaymentSplittingCommand", Split("SP-0001", 1000m, 600m, 400m));
         Assert.True(split.Succeeded, split.Message);
@@ -43,12 +44,12 @@ public class PaymentProcessingJobsTests
 
         var sent = await _program.PostAsync<string>("SendSplittedRecordCommand", new { PaymentRefNumber = "SP-0001-1" });
         Assert.True(sent.Succeeded, sent.Message);
-        Assert.Equal(600m, await _program.ScalarAsync<decimal>("SELECT Amount FROM Collection.CollectionReport WHERE PaymentRefNumber = 'SP-0001-1' AND PayerName = 'Payer 1'"));
+        Assert.Equal(600m, await _program.ScalarAsync<decimal>("SELECT Amount FROM Collection.CollectionReport WHERE PaymentRefNumber = 'SP-0001-1' AND PayerName = 'Payer 1' AND TelephoneNumber = '08035550001'"));
 
         await _program.ExecuteAsync("INSERT INTO dbo.tblCollectionReport_Valmefen (PaymentRefNumber, Amount, ApplicationID, Status, TownName) VALUES (@ref, 1000, 7, 'Active', 'Abeokuta')", new { @ref = "SP-0001" }, "ValmefenRevenue");
         var printed = await _program.PostAsync<string>("PrintReceiptLocalCommand", new { PaymentRefNumber = "SP-0001-1", IsSplittedReceipt = true });
         Assert.True(printed.Succeeded, printed.Message);
-        Assert.Equal("Abeokuta", await _program.ScalarAsync<string>("SELECT TownName FROM dbo.tblCollectionReport_Valmefen WHERE PaymentRefNumber = 'SP-0001-1' AND Amount = 600", database: "ValmefenRevenue"));
+        Assert.Equal("Abeokuta", await _program.ScalarAsync<string>("SELECT TownName FROM dbo.tblCollectionReport_Valmefen WHERE PaymentRefNumber = 'SP-0001-1' AND Amount = 600 AND TelephoneNumber = '08035550001'", database: "ValmefenRevenue"));
     }
 
     [Fact]
@@ -147,6 +148,11 @@ public class PaymentProcessingJobsTests
     [Fact]
     public async Task GetAllPaymentsPendingPayersLedgerPush_lists_a_payment_until_PushedToPayersLedgerStatus_marks_it()
     {
+        // A newer backlog of 100 payments without a payer does not hide the payment that has one.
+        await _program.ExecuteAsync(@"INSERT INTO Collection.CollectionReport (PaymentRefNumber, MerchantCode, ColProviderCode, ChannelCode, PaymentDate, Amount, RevenueId, RevenueCode, RevenueName, AgencyId,
+            AgencyCode, AgencyName, CreatedDate, IsReversed, IsPaymentPeriodSplitted, IsPushedToPlatformOwner, CurrencyCode, IsPushedToPayersLedger, IsReconciliationDownloadable, IsDownloadedToPDMS, SentToRoadTaxesTbl)
+            VALUES (@ref, 'OGSS', 'DMV', 'BANK', @created, 10, 0, 'R0', 'No Payer', 0, 'A0', 'No Payer', @created, 0, 0, 0, 'NGN', 0, 0, 0, 0)",
+            Enumerable.Range(1, 100).Select(n => new { @ref = $"PL-NOPAYER-{n}", created = DateTime.Now.AddDays(1) }));
         await _program.NotifyAsync("PL-0001", 820m, payerUtin: "N-820");
 
         var pending = await _program.PostAsync<List<CollectionReportDto>>("GetAllPaymentsPendingPayersLedgerPushQuery", new { });
@@ -157,6 +163,7 @@ public class PaymentProcessingJobsTests
         Assert.True(pushed.Succeeded, pushed.Message);
         pending = await _program.PostAsync<List<CollectionReportDto>>("GetAllPaymentsPendingPayersLedgerPushQuery", new { });
         Assert.DoesNotContain(pending.Data ?? new(), p => p.PaymentRefNumber == "PL-0001");
+        await _program.ExecuteAsync("DELETE FROM Collection.CollectionReport WHERE PaymentRefNumber LIKE 'PL-NOPAYER-%'");
     }
 
     [Fact]
@@ -262,7 +269,7 @@ public class PaymentProcessingJobsTests
         Assert.Contains("Payment Reference No. Not Found For :- CN-9999", (await _program.PostAsync<string>("AssNormOrCreditNoteCommand", CreditNote(2, "CN-9999", 1m))).Message);
         Assert.Contains("Duplicated Payment Ref. No. Detected. : CN-0003", (await _program.PostAsync<string>("AssNormOrCreditNoteCommand", CreditNote(4, "CN-0003", 10m))).Message);
         Assert.Contains("Unknown Bank Code Detected for Bank Code : X999", (await _program.PostAsync<string>("AssNormOrCreditNoteCommand", CreditNote(3, "CN-0004", 10m, "X999"))).Message);
-        Assert.Equal("Transaction Successful.", (await _program.PostAsync<string>("AssNormOrCreditNoteCommand", CreditNote(7, "CN-0005", 10m))).Message);
+        Assert.Equal("Transaction Unsuccessful : Unknown Source Id :- 7", (await _program.PostAsync<string>("AssNormOrCreditNoteCommand", CreditNote(7, "CN-0005", 10m))).Message);
         Assert.Equal(0, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.CollectionReport WHERE PaymentRefNumber IN ('CN-0004', 'CN-0005')"));
     }
 

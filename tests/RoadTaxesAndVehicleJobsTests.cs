@@ -168,6 +168,9 @@ public class RoadTaxesAndVehicleJobsTests
 
         Assert.Equal("The request does not contain any valid Customer Id.", (await _program.PostAsync<string>("MoveRecordToRoadTaxesTblQuery", new { CustomerId = " " })).Message);
         Assert.Contains("No Record Found For NOBODY", (await _program.PostAsync<string>("MoveRecordToRoadTaxesTblQuery", new { CustomerId = "NOBODY" })).Message);
+        await _program.NotifyAsync("RT-PAY-0003", 300m);
+        Assert.Equal("Transaction Unsuccessful : Empty Transaction Ref. No. Found Against This Payment Ref. No RT-PAY-0003",
+            (await _program.PostAsync<string>("MoveRecordToRoadTaxesTblQuery", new { CustomerId = "RT-PAY-0003" })).Message);
         var unknownInvoice = await _program.PostAsync<string>("MoveRecordToRoadTaxesTblQuery", new { CustomerId = "ARV-UNKNOWN" });
         Assert.False(unknownInvoice.Succeeded);
         Assert.Contains("Invoice ARV-UNKNOWN not found For Transaction Ref. No. : ARV-UNKNOWN and Payment Ref. No - RT-PAY-0002", unknownInvoice.Message);
@@ -211,6 +214,9 @@ public class RoadTaxesAndVehicleJobsTests
         Assert.False(response.Succeeded);
         Assert.Equal(new[] { "Record already exists.", "Mandatory fields are missing.", "Mandatory fields are missing." }, response.Data.Select(r => r.StatusMessage));
         Assert.Equal(0, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.FRSCVehicleOwnership WHERE Reference IN ('VO-0004', 'VO-0005')"));
+        var twice = await _program.PostAsync<List<CreateVehicleOwnershipResponse>>("CreateVehicleOwnershipCommand", new { Request = new[] { Ownership("VO-0006"), Ownership("VO-0006") } });
+        Assert.Equal(new[] { true, false }, twice.Data.Select(r => r.Status));
+        Assert.Equal(1, await _program.ScalarAsync<int>("SELECT COUNT(*) FROM Collection.FRSCVehicleOwnership WHERE Reference = 'VO-0006'"));
         var none = await _program.PostAsync<List<FRSCVehicleOwnership>>("ViewAllFRSCVehicleOwnershipQuery", new { StartDate = new DateTime(2001, 1, 10), EndDate = new DateTime(2001, 1, 10) });
         Assert.Equal("Transaction Unsuccessful : Record not found.", none.Message);
     }

@@ -8,6 +8,7 @@ using Infrastructure.Persistence.Repositories;
 using Infrastructure.Persistence.Webhook;
 using Infrastructure.Shared.Helpers;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -17,11 +18,12 @@ public static class ServiceRegistration
 {
     public static void AddPersistenceInfrastructure(this IServiceCollection services, IConfiguration configuration)
     {
-        // When true, only ApplicationDbContext is registered, so resolving
-        // ValmefenRevenueDbContext or an IDbContext built from it fails in that mode.
+        // When true, both contexts are kept in memory, where the request transaction is ignored.
         if (configuration.GetValue<bool>("UseInMemoryDatabase"))
         {
             services.AddDbContext<ApplicationDbContext>(options => options.UseInMemoryDatabase("ApplicationDb"));
+            services.AddDbContext<ValmefenRevenueDbContext>(options => options.UseInMemoryDatabase("ValmefenRevenueDb")
+                .ConfigureWarnings(w => w.Ignore(InMemoryEventId.TransactionIgnoredWarning)));
         }
         else
         {

@@ -22,7 +22,7 @@ AttributeTargets.Field
             if (string.IsNullOrWhiteSpace(sourceName))
                 throw new ArgumentNullException(nameof(sourceName));
 
-            if (string.IsNullOrWhiteSpace(sourceName))
+            if (string.IsNullOrWhiteSpace(destinationName))
                 throw new ArgumentNullException(nameof(destinationName));
             // Tokens of two characters or fewer are dropped, so "Al Li" and "Al Bo" share no
             // token; only words of three or more characters count.

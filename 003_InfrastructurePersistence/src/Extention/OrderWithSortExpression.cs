@@ -62,9 +62,11 @@ public static class OrderWithSortExpression
         }
         var orderQueryBuilder = new StringBuilder();
 
-        // The name is matched case-sensitively against public properties; an unknown name gives
-        // null and throws on Name below.
-        var propertyInfos = typeof(CollectionReportDetails).GetProperty(orderbystring);
+        // The name is matched against public properties whatever its case; an unknown name
+        // falls back to PayerName as well.
+        var propertyInfos = typeof(CollectionReportDetails).GetProperty(orderbystring, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+        if (propertyInfos == null)
+            return invoices.OrderBy(x => x.PayerName);
 
 
         orderQueryBuilder.Append($"{propertyInfos.Name}");

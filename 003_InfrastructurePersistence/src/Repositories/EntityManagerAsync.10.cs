@@ -267,10 +267,10 @@ namespace Infrastructure.Persistence.Repositories
                 {
                     postedTransactionError = new PostedTransactionError()
                     {
-                        ExceptionMessage = $"Record Count inconsistent with Number of Records. Number of Records : {colReports.CollectionReports.Count} - Record Count : {colReports.CollectionReportCount}",
+                        ExceptionMessage = $"Record Count inconsistent with Number of Records. Number of Records : {colReports?.CollectionReports?.Count} - Record Count : {colReports?.CollectionReportCount}",
                         PostDetails = false,
                         PostedDate = DateTime.Now,
-                        MerchantCode = colReports.MerchantCode
+                        MerchantCode = colReports?.MerchantCode
                     };
 
 
@@ -638,6 +638,14 @@ namespace Infrastructure.Persistence.Repositories
                     // is done.
                     query = query.Where(x => x.PaymentRefNumber == searchValue);
                 }
+
+                // The bank code and the payment date range narrow the search when they are given.
+                if (!string.IsNullOrWhiteSpace(bankCode))
+                    query = query.Where(x => x.BankCode == bankCode);
+                if (fromDate != null)
+                    query = query.Where(x => x.PaymentDate >= fromDate.Value.DateTime);
+                if (toDate != null)
+                    query = query.Where(x => x.PaymentDate <= toDate.Value.DateTime);
                 
                 // The query runs here, and the dto projection below works in memory on the loaded
                 // rows.
@@ -697,11 +705,11 @@ namespace Infrastructure.Persistence.Repositories
             }
             catch (Exception ex)
             {
-                
+                _logger.LogError(ex, "An error has occurred on EntityManagerAsync, GetPaymentDetails");
             }
 
-            // This is reached only after an exception. The dto list is still empty then, so the
-            // failure message passed on is null.
+            // This is reached only after an exception, which is logged above. The dto list is
+            // still empty then, so the failure message passed on is null.
             return await Response<List<CollectionReportDto>>.FailAsync(collectionReportsDto.Select(x => x.Status.ToString()).FirstOrDefault());
 
         }

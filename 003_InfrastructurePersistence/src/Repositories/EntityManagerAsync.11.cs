@@ -28,21 +28,19 @@ namespace Infrastructure.Persistence.Repositories
         {
             var customResponse = new Response<List<CollectionReportDto>>();
 
-            // Only rows still flagged as not pushed are read, and at most 100 per call, so
-            // repeated calls work through the backlog in batches.
+            // Only rows still flagged as not pushed and carrying a PayerUtin are read, the newest
+            // 100 per call, so repeated calls work through the backlog in batches.
             var collectionReports = await _context.CollectionReports
-            .Where(x => x.MerchantCode == _appSettings.MerchantCode && x.IsPushedToPayersLedger == false && (x.PayerUtin != string.Empty || x.PayerUtin != null))
+            .Where(x => x.MerchantCode == _appSettings.MerchantCode && x.IsPushedToPayersLedger == false && (x.PayerUtin != string.Empty && x.PayerUtin != null))
             .Distinct()
-            .Take(100)
             .OrderByDescending(x => x.CreatedDate)
+            .Take(100)
             .ToListAsync(cancellationToken: cancellationToken).ConfigureAwait(false);
 
             var entity = new List<CollectionReportDto>(collectionReports.Count);
             if (collectionReports.Any())
             {
-                // Rows with a null or empty PayerUtin are dropped here, so Data can hold fewer
-                // rows than were fetched, or none at all, while the response still reports
-                // success.
+                // Rows with a null or empty PayerUtin were already left out by the query.
                 entity.AddRange(collectionReports.Where(x => !string.IsNullOrEmpty(x.PayerUtin) || !string.IsNullOrWhiteSpace(x.PayerUtin)).Select(collectionReportDto => new CollectionReportDto()
                 {
                     AgencyCode = collectionReportDto.AgencyCode,
@@ -63,8 +61,6 @@ namespace Infrastructure.Persistence.Repositories
                 }));
             }
 
-            // Success is judged on the fetched rows, not on the filtered list, so a batch where
-            // every PayerUtin is empty still returns "Record found".
             if (collectionReports.Any())
             {
                 customResponse.Succeeded = true;
@@ -292,7 +288,7 @@ namespace Infrastructure.Persistence.Repositories
             // The total ignores the date range, so TotalAvailableRecord is the merchant's whole
             // non-reversed count and can exceed TotalPulledRecord.
             var queryCount = $"SELECT COUNT(*) FROM Collection.CollectionReport WHERE MerchantCode = @MerchantCode AND IsReversed = '{"0"}'";
-            var query = $"SELECT TOP 500 PayerName, PaymentRefNumber, AgencyCode, AgencyName, RevenueCode, RevenueName, Amount, BankName, BranchName, ReceiptNo, PayerAddress, PaymentDate, CreatedDate, PostedBy, ChannelCode FROM Collection.CollectionReport WHERE CreatedDate >= @StartDate AND CreatedDate <= @EndDate AND MerchantCode = @MerchantCode AND IsReversed = '{"0"}'";
+            var query = $"SELECT TOP 500 PayerName, PayerUtin, PaymentRefNumber, AgencyCode, AgencyName, RevenueCode, RevenueName, Amount, BankName, BranchName, ReceiptNo, PayerAddress, PaymentDate, CreatedDate, PostedBy, ChannelCode FROM Collection.CollectionReport WHERE CreatedDate >= @StartDate AND CreatedDate <= @EndDate AND MerchantCode = @MerchantCode AND IsReversed = '{"0"}'";
             var parameters = new DynamicParameters();
             parameters.Add("MerchantCode", _appSettings.MerchantCode);
             parameters.Add("StartDate", startDate);
@@ -388,7 +384,7 @@ namespace Infrastructure.Persistence.Repositories
             var yesterday = Convert.ToDateTime(request.StartDate).AddDays(-1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
             var tomorrow = Convert.ToDateTime(request.EndDate).AddDays(1).AddTicks(1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 
-            var query = $"SELECT TOP 500 PayerName, PaymentRefNumber, AgencyCode, AgencyName, RevenueCode, RevenueName, Amount, BankName, BranchName, ReceiptNo, PayerAddress, PaymentDate, PostedBy FROM Collection.CollectionReport WHERE PaymentDate >= @Yesterday AND PaymentDate < @Tomorrow AND MerchantCode = @MerchantCode AND IsReversed = '{"0"}'";
+            var query = $"SELECT TOP 500 PayerName, PayerUtin, PaymentRefNumber, AgencyCode, AgencyName, RevenueCode, RevenueName, Amount, BankName, BranchName, ReceiptNo, PayerAddress, PaymentDate, PostedBy, ChannelCode FROM Collection.CollectionReport WHERE PaymentDate >= @Yesterday AND PaymentDate < @Tomorrow AND MerchantCode = @MerchantCode AND IsReversed = '{"0"}'";
             var parameters = new DynamicParameters();
             parameters.Add("Yesterday", yesterday);
             parameters.Add("Tomorrow", tomorrow);
@@ -424,11 +420,10 @@ namespace Infrastructure.Persistence.Repositories
                 return customResponse;
             }
 
-            // At most 100 of the fetched rows are taken before ordering, then already-sent
-            // references are removed, so the result holds 0 to 100 rows. The Where is deferred and
-            // is evaluated again by each later enumeration.
-            var collectionReportDetails = collectionReports.Distinct().Take(100).OrderByDescending(x => x.PaymentDate).ToList()
-                .Where(t => !transactionsPulledDetails.Contains(t.PaymentRefNumber));
+            // Already-sent references are removed first, then the newest 100 of the rest are
+            // taken, so the result holds 0 to 100 rows.
+            var collectionReportDetails = collectionReports.Distinct().Where(t => !transactionsPulledDetails.Contains(t.PaymentRefNumber))
+                .OrderByDescending(x => x.PaymentDate).Take(100).ToList();
 
             var entity = new List<CollectionReportPulled>(collectionReportDetails.ToList().Count);
             if (collectionReportDetails.Any())

@@ -32,10 +32,10 @@ namespace Infrastructure.Persistence.Repositories
         /// </summary>
         public async Task<Response<CollectionReportTaxSmartResponseDto>> GetAllPaymentDetailsByPayerIdAsync(GetPaymentDetailsByPayerIdQuery request, CancellationToken cancellationToken)
         {
-            var query = "SELECT PaymentRefNumber, PaymentDate, PayerID, PayerUtin, ReceiptNo, Amount, RevenueCode, RevenueName FROM [Collection].[CollectionReport] WHERE MerchantCode = @MerchantCode AND IsReversed = '0' AND ReversalId IS NULL AND (PayerID = @PayerUtin OR PayerUtin = @PayerUtin)";
+            var query = "SELECT PaymentRefNumber, PaymentDate, PayerID, PayerUtin, PayerName, ReceiptNo, Amount, RevenueCode, RevenueName FROM [Collection].[CollectionReport] WHERE MerchantCode = @MerchantCode AND IsReversed = '0' AND ReversalId IS NULL AND (PayerID = @PayerUtin OR PayerUtin = @PayerUtin)";
             // Only split rows with a parent reference are taken, so standalone split rows are left
             // out.
-            var querySplitted = "SELECT PaymentRefNumber, PaymentDate, PayerID, PayerUtin, ReceiptNo, Amount, RevenueCode, RevenueName FROM [Collection].[CollectionSplittedReport] WHERE MerchantCode = @MerchantCode AND IsReversed = '0' AND ReversalId IS NULL AND ParentPaymentRefNumber IS NOT NULL AND (PayerID = @PayerUtin OR PayerUtin = @PayerUtin)";
+            var querySplitted = "SELECT PaymentRefNumber, PaymentDate, PayerID, PayerUtin, PayerName, ReceiptNo, Amount, RevenueCode, RevenueName FROM [Collection].[CollectionSplittedReport] WHERE MerchantCode = @MerchantCode AND IsReversed = '0' AND ReversalId IS NULL AND ParentPaymentRefNumber IS NOT NULL AND (PayerID = @PayerUtin OR PayerUtin = @PayerUtin)";
 
             var parameters = new DynamicParameters();
             parameters.Add("@MerchantCode", _appSettings.MerchantCode);
@@ -81,7 +81,7 @@ namespace Infrastructure.Persistence.Repositories
                 RevenueCode = collectionReportDto.RevenueCode,
                 RevenueName = collectionReportDto.RevenueName,
                 Amount = collectionReportDto.Amount,
-                ReceiptNo = collectionReportDto.IcmaReceipt,
+                ReceiptNo = collectionReportDto.ReceiptNo,
                 PaymentDate = collectionReportDto.PaymentDate
             }));
 

@@ -620,7 +620,8 @@ namespace Infrastructure.Persistence.Repositories
         }
 
         /// <summary>
-        /// Returns -1 for a null or empty list, or otherwise the number of rows written.
+        /// Returns -1 for a null or empty list, 0 when a reference has no collection report, or
+        /// otherwise the number of rows written.
         /// </summary>
         private async Task<int> ProcessPaymentNormalisation(List<CollectionReportNormalisation> colPayments)
         {
@@ -634,6 +635,8 @@ namespace Infrastructure.Persistence.Repositories
                 var payRef = colPayment.PaymentRefNumber;
                 // SingleOrDefault throws if more than one report shares a PaymentRefNumber.
                 var payment = _context.CollectionReports.Where(a => a.PaymentRefNumber == payRef).SingleOrDefault();
+                if (payment == null)
+                    return 0;
                 payment.NormalisedBy = colPayment.NormalisedBy;
                 payment.NormalisedDate = DateTime.Now;
                 payment.PayerID = colPayment.PayerUtin;

@@ -36,9 +36,12 @@ namespace Infrastructure.Persistence.Repositories
                         //Update revenue with Does not exist in case agency was created later
                         var existingdestinationAgency = await _context.CollectionAgencys.FirstOrDefaultAsync(a => a.AgencyCode == request.DestinationAgencyCode);
 
-                        // The destination agency's existence is not checked on this path. A
-                        // missing agency makes this line throw, and the catch block turns that
-                        // into a 500 response.
+                        // An unknown destination agency is reported as 404, as on the creation
+                        // path below.
+                        if (existingdestinationAgency is null)
+                        {
+                            return Response<RevenueResponseDto>.Fail($"This Destination Agency Code '{request.DestinationAgencyCode}' does not exist", 404);
+                        }
                         existingRevenueLog.AgencyId = existingdestinationAgency.AgencyId;
                         _context.CollectionRevenues.Update(existingRevenueLog);
                         await _context.SaveChangeAsync(); 
@@ -49,8 +52,8 @@ namespace Infrastructure.Persistence.Repositories
                     var getDoesNotExistAgency = await _context.CollectionAgencys
                         .FirstOrDefaultAsync(a => a.AgencyCode == request.DestinationAgencyCode);
 
-                    // An unknown destination agency is reported as 404. Elsewhere, an invalid
-                    // agency returns 500.
+                    // An unknown destination agency is reported as 404. Without a destination
+                    // agency, an invalid agency returns 500.
                     if (getDoesNotExistAgency is null)
                     {
                         return Response<RevenueResponseDto>.Fail($"This Destination Agency Code '{request.DestinationAgencyCode}' does not exist", 404);
@@ -158,9 +161,13 @@ namespace Infrastructure.Persistence.Repositories
 
                         // If the loop never ran, or walked back past the first revenue without
                         // finding a numeric code, this keeps 0 and stores the code "0".
-                        // The code derived here replaces generatedCode. The uniqueness check above
-                        // was made against generatedCode, not against this value.
+                        // The code derived here replaces generatedCode, so it is checked for
+                        // uniqueness in the same way.
                         newCreation.RevenueCode = (generatedRevenueCode).ToString();
+                        if (await _context.CollectionRevenues.AnyAsync(x => string.Equals(x.RevenueCode, newCreation.RevenueCode)))
+                        {
+                            return Response<RevenueResponseDto>.Fail("This Revenue code already exist, please try another one", 500);
+                        }
                         // check the mode that was selected ensure Revenue is generated for auto generate
                     } 
                     else
@@ -186,9 +193,9 @@ namespace Infrastructure.Persistence.Repositories
             }
             catch (Exception ex)
             {
-                // Only the exception message is logged, passed as the message template with the
-                // context text as its argument. The caller never sees exception details.
-                _logger.LogCritical(ex.Message, "An error has occurred on EntityManagerAsync, CreateRevenue");
+                // The exception is logged with its stack trace. The caller never sees exception
+                // details.
+                _logger.LogCritical(ex, "An error has occurred on EntityManagerAsync, CreateRevenue");
                 return Response<RevenueResponseDto>.Fail("An error occurred while creating the Revenue", 500);
             }
 

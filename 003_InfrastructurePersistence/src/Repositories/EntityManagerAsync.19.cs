@@ -79,7 +79,7 @@ namespace Infrastructure.Persistence.Repositories
 
 
                     //Check For Empty Assessment No
-                    var assDetailsWithoutAssessmentNoDefault = assDetailsWithoutAssessmentNo.Where(x => !string.IsNullOrEmpty(x.AssessmentNo) || !string.IsNullOrWhiteSpace(x.AssessmentNo)).Select(a =>
+                    var assDetailsWithoutAssessmentNoDefault = assDetailsWithoutAssessmentNo.Where(x => !string.IsNullOrEmpty(x.AssessmentNo) && !string.IsNullOrWhiteSpace(x.AssessmentNo)).Select(a =>
                                 new CollectionRoadTaxesReportsDto
                                 {
                                     PaymentRefNumber = a.PaymentRefNumber,
@@ -337,12 +337,11 @@ namespace Infrastructure.Persistence.Repositories
 
                                     //get amount
                                     var total = Convert.ToDecimal(assDetailsWithoutAssessmentNoDefaultFirstOrDefault.Amount);
-                                    // N2 formatting followed by stripping commas gives a plain
-                                    // two-decimal string where the current culture groups digits
-                                    // with commas; for example 1234.5 becomes "1,234.50" and then
-                                    // "1234.50". The same string goes into the hash input and into
-                                    // Total, so the two must always be built from this one value.
-                                    var autoRegTotalAmount1 = string.Concat(Convert.ToString(total.ToString("N2").ToString()).Split(',', ','));
+                                    // The invariant two-decimal format gives a plain string whatever
+                                    // the server culture; for example 1234.5 becomes "1234.50".
+                                    // The same string goes into the hash input and into Total, so
+                                    // the two must always be built from this one value.
+                                    var autoRegTotalAmount1 = total.ToString("F2", CultureInfo.InvariantCulture);
 
                                     //get Hash
                                     var assessMentNoPlusAutoRegPkey =
@@ -454,7 +453,8 @@ namespace Infrastructure.Persistence.Repositories
                                         return response;
 
                                     }
-                                    //do nothing
+                                    // Any other reply status leaves the saved record as it is.
+                                    return response;
 
 
                                 }
@@ -634,7 +634,7 @@ namespace Infrastructure.Persistence.Repositories
                                 var total = Convert.ToDecimal(assDetailsWithoutAssessmentNoDefaultFirstOrDefault.Amount);
                                 // Same amount format as above; for example 1234.5 becomes
                                 // "1234.50".
-                                var autoRegTotalAmount1 = string.Concat(Convert.ToString(total.ToString("N2").ToString()).Split(',', ','));
+                                var autoRegTotalAmount1 = total.ToString("F2", CultureInfo.InvariantCulture);
 
                                 //get Hash
                                 var assessMentNoPlusAutoRegPkey =
@@ -728,7 +728,8 @@ namespace Infrastructure.Persistence.Repositories
                                     return response;
 
                                 }
-                                //do nothing
+                                // Any other reply status leaves the saved record as it is.
+                                return response;
 
 
                             }
@@ -749,7 +750,7 @@ namespace Infrastructure.Persistence.Repositories
                     // Reached when none of the matched collection rows carries an assessment
                     // number.
                     response.Succeeded = false;
-                    response.Message = $"Empty Transaction Ref. No. Found Against This Payment Ref. No {assDetailsWithoutAssessmentNoDefault.FirstOrDefault().PaymentRefNumber}";
+                    response.Message = $"Empty Transaction Ref. No. Found Against This Payment Ref. No {assDetailsWithoutAssessmentNo.FirstOrDefault().PaymentRefNumber}";
 
 
                 }

@@ -39,11 +39,11 @@ namespace Infrastructure.Persistence.Repositories
             {
                 var errorDetails = CollectionErrorCodes.GetErrorCode(ErrorCodeEnum.COL_MERCHANTINVALID);
                 // The log entry is written before the response is built; if logging fails, the
-                // failure is swallowed inside InsertMerchantValidationErrors' counterpart and only
-                // its status code differs. Status stays false on this path.
+                // failure is swallowed inside InsertMerchantValidationErrors. Status stays false on
+                // this path.
                 var InsertErrorLog = await InsertMerchantValidationErrors(merchantCode, errorDetails.StatusDescription); //Save error
                 response.StatusMessage = errorDetails.StatusDescription;
-                errorDetails.StatusCode = InsertErrorLog.StatusCode;
+                response.StatusCode = errorDetails.StatusCode;
 
                 return response;
 
@@ -114,7 +114,7 @@ namespace Infrastructure.Persistence.Repositories
 
                 var InsertErrorLog = await InsertProviderValidationErrors(colProviderCode, errorDetails.StatusDescription);//Save error
                 response.StatusMessage = errorDetails.StatusDescription;
-                errorDetails.StatusCode = InsertErrorLog.StatusCode;
+                response.StatusCode = errorDetails.StatusCode;
                 return response;
             }
 

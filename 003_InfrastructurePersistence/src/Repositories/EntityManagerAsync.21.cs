@@ -88,7 +88,7 @@ public partial class EntityManagerAsync : IEntityManager
             // A zero, negative or null split amount is refused, so each child row carries a
             // positive amount. The ordering by payer name does not affect the Any() test below.
             var splittingDetail = request.PaymentSplittedDetail.AsQueryable()
-                .Where(p => p.SplitedAmount <= 0).ToList().OrderBy(p => p.PayerName);
+                .Where(p => p.SplitedAmount == null || p.SplitedAmount <= 0).ToList().OrderBy(p => p.PayerName);
 
             if (splittingDetail.Any())
             {

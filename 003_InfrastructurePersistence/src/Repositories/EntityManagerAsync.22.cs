@@ -25,9 +25,8 @@ namespace Infrastructure.Persistence.Repositories
             List<Domain.Entities.RoadTaxesRecord> response = new List<Domain.Entities.RoadTaxesRecord>();
             try
             {
-                // Only unsent roadworthiness rows for the trimmed reference are read. Take(1) runs
-                // before OrderByDescending, so the ordering does not choose which row is pushed;
-                // at most one record is sent per call.
+                // Only unsent roadworthiness rows for the trimmed reference are read, and only the
+                // one with the latest issue date is sent per call.
                 var getPreviousEntryForToday = await _context.RoadTaxesRecords.Where(a => a.IsSentToVIS == false
                 && a.RevenueCode == _appSettings.RoadWorthenessRevenueCode && a.TransactionRefNo == transactionRefNo.Trim()).Select(a => new
                 {
@@ -48,7 +47,7 @@ namespace Infrastructure.Persistence.Repositories
                     a.TransactionTypeName,
                     a.Amount,
                     a.EngineCapacity
-                }).Distinct().Take(1).OrderByDescending(x => x.IssueDate).ToListAsync(cancellationToken).ConfigureAwait(false);
+                }).Distinct().OrderByDescending(x => x.IssueDate).Take(1).ToListAsync(cancellationToken).ConfigureAwait(false);
 
                 // An empty match counts as success so that calling with an already sent or unknown
                 // reference is not reported as an error.
@@ -129,8 +128,9 @@ namespace Infrastructure.Persistence.Repositories
                         response = await _context.RoadTaxesRecords.Where(x => x.TransactionRefNo == item.TransactionRefNo).ToListAsync(cancellationToken);
                         // A rejection whose message is exactly "Transaction already Posted" is
                         // treated like acceptance, so every row for the reference is marked sent;
-                        // any other rejection leaves the rows unsent and StatusId at its default,
-                        // so the same reference is picked up again on the next call.
+                        // any other rejection leaves the rows unsent and is returned as an error
+                        // with the service's message, so the same reference is picked up again on
+                        // the next call.
                         if (parsedRes.message == "Transaction already Posted")
                         {
                             var newTime = DateTime.Now;
@@ -144,6 +144,11 @@ namespace Infrastructure.Persistence.Repositories
                                 await _context.SaveChangeAsync(cancellationToken);
                             }
                         } 
+                        else
+                        {
+                            message.StatusId = -1; //error
+                            message.StatusMessage = parsedRes.message;
+                        }
                     }
                     parsedRes = null;
                     request_ = null;

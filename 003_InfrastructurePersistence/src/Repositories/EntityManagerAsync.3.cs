@@ -339,12 +339,11 @@ namespace Infrastructure.Persistence.Repositories
             List<FRSCVehicleOwnership> emptyData = new();
             Response<List<FRSCVehicleOwnership>> returnValue = new();
 
-            // The lower bound is pulled back one day and one tick, and the upper bound pushed
-            // forward one day and one tick. For a start of day D at midnight and an end of day E
-            // at midnight, rows are kept with ReceivedOn from D-2 at 23:59:59.9999999 up to, but
-            // not including, E+1 at 00:00:00.0000001. The dates round-trip through ToString and
-            // Convert.ToDateTime, so they are parsed with the current culture.
-            var yesterday = Convert.ToDateTime(request.StartDate.ToString()).AddDays(-1).AddTicks(-1);
+            // The upper bound is pushed forward one day and one tick. For a start of day D at
+            // midnight and an end of day E at midnight, rows are kept with ReceivedOn from D up
+            // to, but not including, E+1 at 00:00:00.0000001. The dates round-trip through
+            // ToString and Convert.ToDateTime, so they are parsed with the current culture.
+            var yesterday = Convert.ToDateTime(request.StartDate.ToString());
             var tomorrow = Convert.ToDateTime(request.EndDate.ToString()).AddDays(1).AddTicks(1);
             var result = await _context.FRSCVehicleOwnership.Where(x => x.ReceivedOn >= yesterday && x.ReceivedOn < tomorrow).OrderBy(x => x.ReceivedOn).ToListAsync(cancellationToken).ConfigureAwait(false);
 

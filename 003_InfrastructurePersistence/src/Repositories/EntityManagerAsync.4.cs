@@ -151,7 +151,7 @@ public partial class EntityManagerAsync : IEntityManager
         {
             // SourceId 2 applies the proposed amount to an existing collection row; 3 and 4 insert
             // a new row through the same helper. Any other id ends in the default branch with
-            // StatusId 1 and an "Unknown Source Id" message.
+            // StatusId -1 and an "Unknown Source Id" message.
             switch (request.SourceId)
             {
                 case 2:
@@ -220,7 +220,7 @@ public partial class EntityManagerAsync : IEntityManager
                     break;
                 default:
                     bc.StatusMessage = (string)$"Unknown Source Id :- {request.SourceId}";
-                    bc.StatusId = 1;
+                    bc.StatusId = -1;
                     break;
             }
         }
@@ -264,7 +264,7 @@ public partial class EntityManagerAsync : IEntityManager
 
                         default:
                             bc.StatusMessage = (string)$"Unknown Source Id :- {codeResult}";
-                            bc.StatusId = 1;
+                            bc.StatusId = -1;
                             break;
                     }
                 else
@@ -317,7 +317,7 @@ public partial class EntityManagerAsync : IEntityManager
 
                         default:
                             msg.StatusMessage = (string)$"Unknown Source Id :- {codeResult}";
-                            msg.StatusId = 1;
+                            msg.StatusId = -1;
                             bc.Status = msg.IsSuccessful;
                             bc.StatusMessage = msg.StatusMessage;
                             break;
@@ -336,14 +336,19 @@ public partial class EntityManagerAsync : IEntityManager
                     switch (codeResult)
                     {
                         case ColProviderCode.DMV:
-                            // Each report is processed in turn, but msg is reassigned on every
-                            // pass. Status and message therefore reflect only the last report. An
-                            // empty list leaves them at the MessageClass defaults.
+                            // Each report is processed in turn and gets its own entry. Status and
+                            // message follow the first report that failed, or else the last report.
+                            // An empty list leaves them at the MessageClass defaults.
+                            MessageClass failed = null;
+                            bc.ResponseObject = new Application.Models.Collections.CollectionReportOutput { MerchantCode = input.CollectionReportInputDetails.MerchantCode };
                             foreach (var collectionReport in input.CollectionReportInputDetails.CollectionReports)
                             {
                                 msg = await ProcessPaymentNotification(collectionReport, null,
                                     cancellationToken);
+                                failed ??= msg.IsSuccessful ? null : msg;
+                                bc.ResponseObject.CollectionReports.Add(new Application.Models.Collections.CollectionReportResponse { PaymentRefNumber = collectionReport.PaymentRefNumber, StatusMessage = msg.StatusMessage });
                             }
+                            msg = failed ?? msg;
 
                             bc.Status = msg.IsSuccessful;
                             bc.StatusMessage = msg.StatusMessage;
@@ -393,8 +398,8 @@ public partial class EntityManagerAsync : IEntityManager
 
         try
         {
-            // Succeeded and Message are overwritten for every item and end up describing the last
-            // item processed. The per-item outcome is carried in the CollectionReportUpdate list.
+            // A failed item sets Succeeded and Message, and a later item's success does not clear
+            // them. The per-item outcome is carried in the CollectionReportUpdate list.
             foreach (var item in request.collectionReportUpdateDetails)
             {
                 var collectionUpdate = new CollectionReportUpdate();
@@ -431,8 +436,11 @@ public partial class EntityManagerAsync : IEntityManager
 
                     if (result > 0)
                     {
-                        bc.Succeeded = true;
-                        bc.Message = "Record updated successfully.";
+                        if (collectionUpdateList.All(x => x.StatusId == 1))
+                        {
+                            bc.Succeeded = true;
+                            bc.Message = "Record updated successfully.";
+                        }
                         collectionUpdate.StatusMessage = "Record updated successfully.";
                         collectionUpdate.StatusId = 1;
                         collectionUpdate.ReferenceNumber = item.PaymentRefNumber;
@@ -485,10 +493,11 @@ public partial class EntityManagerAsync : IEntityManager
                 };
 
 
-                // The duplicate check comes before field validation, so an existing reference is
-                // reported as a duplicate even when its fields are also incomplete.
+                // The duplicate check comes before field validation, so an existing reference, or
+                // one accepted earlier in this request, is reported as a duplicate even when its
+                // fields are also incomplete.
                 if (await _context.FRSCVehicleOwnership.AnyAsync(v => v.Reference == item.Reference, cancellationToken)
-                        .ConfigureAwait(false))
+                        .ConfigureAwait(false) || response.Data.Any(d => d.Status && d.Reference == item.Reference))
                 {
                     issue.StatusMessage = "Record already exists.";
                     issue.Status = false;

@@ -189,7 +189,7 @@ namespace Infrastructure.Persistence.Repositories
                             {
                                 response.Succeeded = false;
                                 response.Message = $"Unable to update record.";
-                                roadTaxesDetails.StatusMessage = $"Product Transaction Ref. No. Not Found.";
+                                roadTaxesDetails.StatusMessage = $"Unable to update record.";
                                 roadTaxesDetails.StatusId = -1;
                                 roadTaxesDetails.ReferenceNumber = roadDetails.ProductTransactionRefNo;
                                 roadTaxesDetailsList.Add(roadTaxesDetails);
@@ -298,7 +298,7 @@ namespace Infrastructure.Persistence.Repositories
                         PayerID = splittedCollectionReportfirst.PayerID,
                         PayerAddress = splittedCollectionReportfirst.PayerAddress,
                         DepositSlipNumber = splittedCollectionReportfirst.DepositSlipNumber,
-                        TelephoneNumber = splittedCollectionReportfirst.DepositSlipNumber,
+                        TelephoneNumber = splittedCollectionReportfirst.TelephoneNumber,
                         PaymentMethodCode = splittedCollectionReportfirst.PaymentMethodCode,
                         PaymentValueStatusCode = splittedCollectionReportfirst.PaymentValueStatusCode,
                         ValueStatus = splittedCollectionReportfirst.ValueStatus,

@@ -121,7 +121,7 @@ namespace Infrastructure.Persistence.Repositories
                             PayerID = _splittedCollectionReportfirst.PayerID,
                             PayerAddress = _splittedCollectionReportfirst.PayerAddress,
                             DepositSlipNumber = _splittedCollectionReportfirst.DepositSlipNumber,
-                            TelephoneNumber = _splittedCollectionReportfirst.DepositSlipNumber,
+                            TelephoneNumber = _splittedCollectionReportfirst.TelephoneNumber,
                             PaymentMethodCode = _splittedCollectionReportfirst.PaymentMethodCode,
                             PaymentValueStatusCode = _splittedCollectionReportfirst.PaymentValueStatusCode,
                             ValueStatus = _splittedCollectionReportfirst.ValueStatus,
@@ -419,13 +419,13 @@ namespace Infrastructure.Persistence.Repositories
         }
 
         /// <summary>
-        /// Rejects the whole request if any child amount is zero or negative. The ordering by payer
-        /// name does not affect the result, because only whether the list is empty is checked.
+        /// Rejects the whole request if any child amount is missing, zero or negative. The ordering by
+        /// payer name does not affect the result, because only whether the list is empty is checked.
         /// </summary>
         private bool ValidateSplittedAmounts(PaymentSplittingCommand request, MessageClass response)
         {
             var invalidItems = request.PaymentSplittedDetail
-                .Where(p => p.SplitedAmount <= 0)
+                .Where(p => p.SplitedAmount == null || p.SplitedAmount <= 0)
                 .OrderBy(p => p.PayerName)
                 .ToList();
 

@@ -70,7 +70,7 @@ namespace Infrastructure.Persistence.Repositories
                                 // merchant, agency code and revenue code. SingleOrDefault throws
                                 // if more than one distinct (RevenueId, AgencyId) pair matches,
                                 // and the catch then turns that into the Error status with nothing
-                                // saved.
+                                // saved. With no configured pair both ids are stored as 0.
                                 var revCode = _context.CollectionRevenues.Join(_context.CollectionAgencys, a => a.AgencyId, b => b.AgencyId, (a, b) => new { a, b })
                                     .Where(b => b.b.MerchantCode == merchantcode && b.b.AgencyCode == itemDetails.AgencyCode && b.a.RevenueCode == itemDetails.RevenueCode)
                                     .Select(b => new { b.a.RevenueId, b.b.AgencyId }).Distinct().SingleOrDefault();
@@ -85,7 +85,7 @@ namespace Infrastructure.Persistence.Repositories
                                     Amount = itemDetails.Amount,
                                     PayerName = itemDetails.PayerName,
                                     PayerID = itemDetails.PayerID,
-                                    DepositSlipNumber = itemDetails.PayerAddress,
+                                    DepositSlipNumber = itemDetails.DepositSlipNumber,
                                     TelephoneNumber = itemDetails.TelephoneNumber,
                                     PaymentMethodCode = itemDetails.PaymentMethodCode,
                                     PaymentValueStatusCode = itemDetails.PaymentValueStatusCode,
@@ -93,10 +93,10 @@ namespace Infrastructure.Persistence.Repositories
                                     ValueDate = itemDetails.ValueDate,
                                     ReceiptNo = itemDetails.ReceiptNo,
                                     IcmaReceipt = itemDetails.IcmaReceipt,
-                                    RevenueId = revCode.RevenueId,
+                                    RevenueId = revCode?.RevenueId ?? 0,
                                     RevenueCode = itemDetails.RevenueCode,
                                     RevenueName = itemDetails.RevenueName,
-                                    AgencyId = revCode.AgencyId,
+                                    AgencyId = revCode?.AgencyId ?? 0,
                                     AgencyCode = itemDetails.AgencyCode,
                                     AgencyName = itemDetails.AgencyName,
                                     BankCode = itemDetails.BankCode,
@@ -148,7 +148,7 @@ namespace Infrastructure.Persistence.Repositories
                                     Amount = itemDetails.Amount,
                                     PayerName = itemDetails.PayerName,
                                     PayerID = itemDetails.PayerID,
-                                    DepositSlipNumber = itemDetails.PayerAddress,
+                                    DepositSlipNumber = itemDetails.DepositSlipNumber,
                                     TelephoneNumber = itemDetails.TelephoneNumber,
                                     PaymentMethodCode = itemDetails.PaymentMethodCode,
                                     PaymentValueStatusCode = itemDetails.PaymentValueStatusCode,
@@ -156,10 +156,10 @@ namespace Infrastructure.Persistence.Repositories
                                     ValueDate = itemDetails.ValueDate,
                                     ReceiptNo = itemDetails.ReceiptNo,
                                     IcmaReceipt = itemDetails.IcmaReceipt,
-                                    RevenueId = revCode.RevenueId,
+                                    RevenueId = revCode?.RevenueId ?? 0,
                                     RevenueCode = itemDetails.RevenueCode,
                                     RevenueName = itemDetails.RevenueName,
-                                    AgencyId = revCode.AgencyId,
+                                    AgencyId = revCode?.AgencyId ?? 0,
                                     AgencyCode = itemDetails.AgencyCode,
                                     AgencyName = itemDetails.AgencyName,
                                     BankCode = itemDetails.BankCode,
@@ -196,14 +196,8 @@ namespace Infrastructure.Persistence.Repositories
                     // failure in any lookup above means nothing from this batch is stored.
                     _context.SaveChanges();
 
-                    // A non-empty batch returns here with the ResponseStatusEntity as constructed,
-                    // so the success status set below is only reached when dupRecord is null or
-                    // empty.
-                    return responseStatus;
-
                 }
-                // Reached only when there was nothing to record; this is the only path that sets
-                // Status to true.
+                // Reached after the errors are saved, or when there was nothing to record.
                 var err = CollectionErrorCodes.GetErrorCode(ErrorCodeEnum.CollectionPostedSuccessfully);
 
                 responseStatus.Status = true;

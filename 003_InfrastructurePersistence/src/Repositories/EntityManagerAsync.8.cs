@@ -240,6 +240,8 @@ public partial class EntityManagerAsync : IEntityManager
                 }
                 _logger.LogInformation("New Branch {@branch}", branchsTosave);
                 _context.CollectionBankBranchs.AddRange(branchsTosave);
+                // The new branches are saved first, so that each one has its database key.
+                _context.SaveChanges();
                 // Only reports that arrived without a BranchId are re-pointed to a branch
                 // collected above; reports that already carry a BranchId keep it untouched.
                 foreach (var item in colReports.Where(x => x.BranchId == null))
@@ -251,9 +253,6 @@ public partial class EntityManagerAsync : IEntityManager
                             if (_branch.BranchCode == item.BranchCode && _branch.BankCode == item.BankCode)
                             {
                                 item.BranchCode = _branch.BranchCode;
-                                // BranchId is read before SaveChanges, so for a branch added in
-                                // this call it still holds the unsaved default, not a database
-                                // key; the key exists only after line 246 commits.
                                 item.BranchId = _branch.BranchId;
                                 item.BankCode = _branch.BankCode;
                                 break;
@@ -271,8 +270,8 @@ public partial class EntityManagerAsync : IEntityManager
                 _context.CollectionReports.AddRange(newPayments);
             }
 
-            // A single SaveChanges writes the new branches and the new payments together, so a
-            // failure here leaves neither stored and is reported through the catch below.
+            // A single SaveChanges writes the new payments together, so a failure here leaves none
+            // stored and is reported through the catch below.
             _context.SaveChanges();
 
             status = CollectionErrorCodes.GetErrorCode(ErrorCodeEnum.OperationSuccessful);

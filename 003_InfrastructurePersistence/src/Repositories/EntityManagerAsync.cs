@@ -890,10 +890,10 @@ namespace Infrastructure.Persistence.Repositories
 
                 if (collectionResult != null)
                 {
-                    var isPayerIdOrTinAvailable = !string.IsNullOrWhiteSpace(collectionResult.PayerId) || !string.IsNullOrWhiteSpace(collectionResult.PayerId);
+                    var isPayerIdOrTinAvailable = !string.IsNullOrWhiteSpace(collectionResult.PayerId) || !string.IsNullOrWhiteSpace(collectionResult.collectionReport?.PayerUtin);
 
-                    // A payment that is already normalised or that already carries a payer ID is
-                    // not offered again for normalisation.
+                    // A payment that is already normalised or that already carries a payer ID or
+                    // TIN is not offered again for normalisation.
                     if (collectionResult.IsNormalised || isPayerIdOrTinAvailable)
                     {
                         customClass.StatusMessage = $"Payment already normalised to {collectionResult.CollectionNormalisation?.NormalisedTo} on {collectionResult.CollectionNormalisation?.DateNormalised:dd/MM/yyyy hh:mm:ss tt} by {collectionResult.CollectionNormalisation?.NormalisedBy}";
@@ -947,6 +947,7 @@ namespace Infrastructure.Persistence.Repositories
                     response.StatusCode = messageObj.StatusCode;
                     _context.PostedTransactionErrors.Add(transactionError);
                     await _context.SaveChangesAsync();
+                    return response;
                 }                
 
                 messageObj = CollectionErrorCodes.GetErrorCode(ErrorCodeEnum.MS_GENERIC_SUCCESS); 

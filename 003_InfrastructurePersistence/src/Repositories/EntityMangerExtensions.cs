@@ -218,7 +218,7 @@ namespace Infrastructure.Persistence.Repositories
                 {
 
                     var checkSwitchparameterForRevenue = context.CollectionAgencys.Join(context.CollectionRevenues, a => a.AgencyId, b => b.AgencyId, (a, b) => new { a, b })
-                   .Where(h => h.a.MerchantCode == merchantCode && h.b.RevenueCode == reportDto.RevenueCode && h.b.IsActive == true).Select(i => new { i.a.AgencyId, i.a.AgencyCode, i.a.AgencyName, i.b.RevenueId, i.b.RevenueCode, i.b.RevenueName, i.b.IsActive }).Distinct().SingleOrDefault();
+                   .Where(h => h.a.MerchantCode == merchantCode && h.b.RevenueCode == reportDto.RevenueCode).Select(i => new { i.a.AgencyId, i.a.AgencyCode, i.a.AgencyName, i.b.RevenueId, i.b.RevenueCode, i.b.RevenueName, i.b.IsActive }).Distinct().SingleOrDefault();
 
 
                     if (checkSwitchparameterForRevenue == null)

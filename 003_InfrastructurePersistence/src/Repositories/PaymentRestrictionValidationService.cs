@@ -142,11 +142,10 @@ namespace Infrastructure.Persistence.Repositories
                                 var firstDayOfMonth = new DateTime(now.Year, now.Month, 1);
                                 var firstDayOfNextMonth = firstDayOfMonth.AddMonths(1);
                                 var payerTotalMonthlyFiling = await _iDatabaseService.GetPayerMonthlyTotal(request.PayerId, colProviderCode, firstDayOfMonth, firstDayOfNextMonth);
-                                // Only the amount already recorded this month is compared, not the
-                                // incoming amount. With a limit of 1000 and 900 recorded, a
-                                // payment of 500 passes. Once 1000 is recorded, every further
-                                // payment fails.
-                                if (payerTotalMonthlyFiling >= provider.IndividualMonthlyRestrictionAmount)
+                                // The incoming amount is added to the amount already recorded this
+                                // month. With a limit of 1000 and 900 recorded, a payment of 100
+                                // passes and a payment of 500 fails.
+                                if (payerTotalMonthlyFiling + request.Amount > provider.IndividualMonthlyRestrictionAmount)
                                 {
                                     response.Message = $"Maximum Individual Amount({provider.IndividualMonthlyRestrictionAmount}) exceeded for this payer id ({request.PayerId}) for this month ({DateTime.Now:MMMM yyyy})";
                                     response.StatusCode = CollectionErrorCodes.GetErrorCode(ErrorCodeEnum.IndividualLimitError).StatusCode;
@@ -167,10 +166,9 @@ namespace Infrastructure.Persistence.Repositories
                             var firstDayOfMonth = new DateTime(now.Year, now.Month, 1);
                             var firstDayOfNextMonth = firstDayOfMonth.AddMonths(1);
                             var todayProviderFilings = await _iDatabaseService.GetProviderMonthlyTotal(colProviderCode, firstDayOfMonth, firstDayOfNextMonth);
-                            // This follows the same rule as the individual limit. The provider's
-                            // month total is compared with >=, and the current payment's amount is
-                            // not added.
-                            if (todayProviderFilings >= provider.GlobalRestrictionAmount)
+                            // This follows the same rule as the individual limit: the current
+                            // payment's amount is added to the provider's month total.
+                            if (todayProviderFilings + request.Amount > provider.GlobalRestrictionAmount)
                             {
                                 response.Message = $"Maximum Global Amount({provider.GlobalRestrictionAmount}) exceeded for this provider ({colProviderCode}) for the month ({DateTime.Now:MMMM yyyy})";
                                 response.StatusCode = CollectionErrorCodes.GetErrorCode(ErrorCodeEnum.GlobalLimitError).StatusCode;

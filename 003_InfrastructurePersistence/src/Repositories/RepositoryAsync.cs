@@ -26,7 +26,7 @@ public class RepositoryAsync<TEntity> : IRepository<TEntity> where TEntity : cla
     }
     public virtual async Task<TEntity> GetByIdAsync(long id, CancellationToken cancellationToken)
     {
-        return await _dbContext.Set<TEntity>().FindAsync(id);
+        return await _dbContext.Set<TEntity>().FindAsync(new object[] { id }, cancellationToken);
     }
 
     public async Task<IReadOnlyList<TEntity>> GetPagedReponseAsync(int pageNumber, int pageSize, CancellationToken cancellationToken)
