@@ -17,8 +17,8 @@ namespace Infrastructure.Persistence.Repositories
     {
         /// <summary>
         /// Each reference in the request gets one entry in the status list: StatusId 1 when it was
-        /// flagged, -1 when it was not found or not saved. Succeeded and Message are overwritten on
-        /// every pass, so they describe only the last reference handled. An empty request returns a
+        /// flagged, -1 when it was not found or not saved. A failed reference sets Succeeded and
+        /// Message, and a later reference's success does not clear them. An empty request returns a
         /// response with no Data.
         /// </summary>
         public async Task<Response<UpdateRoadTaxesDownloadedResponse>> UpdateAllRoadTaxesDownloaded(UpdateAllRoadTaxesDownloadedCommand request, CancellationToken cancellationToken)
@@ -74,8 +74,11 @@ namespace Infrastructure.Persistence.Repositories
                             // stay flagged even though the caller gets Data set to null.
                             if (await _context.SaveChangeAsync() > 0)
                             {
-                                response.Succeeded = true;
-                                response.Message = $"Record updated successfully.";
+                                if (roadTaxesList.All(x => x.StatusId == 1))
+                                {
+                                    response.Succeeded = true;
+                                    response.Message = $"Record updated successfully.";
+                                }
                                 roadTaxes.StatusMessage = $"Record updated successfully.";
                                 roadTaxes.StatusId = 1;
                                 roadTaxes.ReferenceNumber = road.TransactionRefNo;
@@ -171,8 +174,11 @@ namespace Infrastructure.Persistence.Repositories
 
                             if (await _context.SaveChangeAsync() > 0)
                             {
-                                response.Succeeded = true;
-                                response.Message = $"Record updated successfully.";
+                                if (roadTaxesDetailsList.All(x => x.StatusId == 1))
+                                {
+                                    response.Succeeded = true;
+                                    response.Message = $"Record updated successfully.";
+                                }
                                 roadTaxesDetails.StatusMessage = $"Record updated successfully.";
                                 roadTaxesDetails.StatusId = 1;
                                 roadTaxesDetails.ReferenceNumber = roadDetails.ProductTransactionRefNo;
