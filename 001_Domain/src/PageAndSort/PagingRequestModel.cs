@@ -5,7 +5,7 @@ namespace Domain.PageAndSort
     /// </summary>
     public class PagingRequestModel
     {
-        private const int maxPagSize = 50;
+        private const int maxPageSize = 50;
         public int PageNumber { get; set; }
         private int pageSize;
         public int PageSize
@@ -13,7 +13,7 @@ namespace Domain.PageAndSort
             get => pageSize;
             // Sizes above 50 are clamped to 50 (200 becomes 50). Smaller values, including 0 and
             // negatives, pass through unchanged.
-            set => pageSize = (value > maxPagSize) ? maxPagSize : value;
+            set => pageSize = (value > maxPageSize) ? maxPageSize : value;
         }
         public string Orderby { get; set; }
         public string Direction { get; set; }
