@@ -13,7 +13,7 @@ using MediatR;
 var builder = WebApplication.CreateBuilder(args);
 var appSettingsSection = builder.Configuration.GetSection("AppSettings");
 
-builder.Services.AddApplicationLayer1();
+builder.Services.AddApplicationLayer();
 builder.Services.AddPersistenceInfrastructure(builder.Configuration);
 builder.Services.Configure<AppSettings>(appSettingsSection);
 builder.Services.AddTransient<IDapper, Dapperr>();

@@ -14,7 +14,7 @@ namespace Application
         {
             Succeeded = succeed;
             Message = message;
-            StatusCode = statusCode; ;
+            StatusCode = statusCode;
             Data = data;
         }
         /// <summary>

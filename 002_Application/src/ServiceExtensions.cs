@@ -13,7 +13,7 @@ namespace Application
         /// Wires validators, MediatR handlers, pipeline behaviors, AutoMapper profiles and the HTTP
         /// context accessor from this assembly.
         /// </summary>
-        public static void AddApplicationLayer1(this IServiceCollection services)
+        public static void AddApplicationLayer(this IServiceCollection services)
         {
             // Picks up every FluentValidation validator in this assembly, which the validation
             // behavior then resolves.
