@@ -28,9 +28,6 @@ namespace Application.Handlers.CommandHandlers
             // The first argument is null because this path sends the external command form; the
             // plain notification handler passes the other form instead.
             var postNotificationResponse = await _entityManager.ExternalPaymentNotificationAsync(null, request, cancellationToken);
-            // Alias of the same object, so setting ResponseObject on it is what gets returned
-            // below.
-            var response = postNotificationResponse;
 
             // When the entity manager returns no per-item results, one is built for each input
             // reference, all carrying the same overall status code and message.
@@ -42,8 +39,8 @@ namespace Application.Handlers.CommandHandlers
                     CollectionReports = request.CollectionReportInputDetails.CollectionReports.Select(x => new CollectionReportResponse
                     {
                         PaymentRefNumber = x.PaymentRefNumber,
-                        StatusCode = response.StatusCode,
-                        StatusMessage = response.StatusMessage
+                        StatusCode = postNotificationResponse.StatusCode,
+                        StatusMessage = postNotificationResponse.StatusMessage
 
                     }).ToList()
                 };
@@ -52,12 +49,12 @@ namespace Application.Handlers.CommandHandlers
 
             // On failure the caller still gets an acknowledgement message; the real outcome is in
             // the per-item status details.
-            if (!response.Status)
+            if (!postNotificationResponse.Status)
             {
-                return new Response<CollectionReportOutput>(response.ResponseObject, response.Status, $"Transaction received successfully. Kindly review status details.");
+                return new Response<CollectionReportOutput>(postNotificationResponse.ResponseObject, postNotificationResponse.Status, $"Transaction received successfully. Kindly review status details.");
             }
 
-            return new Response<CollectionReportOutput>(response.ResponseObject, response.Status, response.StatusMessage);
+            return new Response<CollectionReportOutput>(postNotificationResponse.ResponseObject, postNotificationResponse.Status, postNotificationResponse.StatusMessage);
         }
     }
 }

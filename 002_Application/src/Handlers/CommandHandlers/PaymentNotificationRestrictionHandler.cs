@@ -24,7 +24,6 @@ namespace Application.Handlers.CommandHandlers
 
             // Checks the notification against collection limits without posting the payment.
             var postNotificationResponse = await _entityManager.ValidatePaymentNotificationRestriction(request.CollectionValidationRequest, cancellationToken);
-            var response = postNotificationResponse;
 
             // When no per-item results come back, each validation request entry gets the overall
             // status code and message.
@@ -36,8 +35,8 @@ namespace Application.Handlers.CommandHandlers
                     CollectionReports = request.CollectionValidationRequest.CollectionReportValidationRequests.Select(x => new CollectionReportResponse
                     {
                         PaymentRefNumber = x.PaymentRefNumber,
-                        StatusCode = response.StatusCode,
-                        StatusMessage = response.StatusMessage
+                        StatusCode = postNotificationResponse.StatusCode,
+                        StatusMessage = postNotificationResponse.StatusMessage
 
                     }).ToList()
                 };
@@ -46,7 +45,7 @@ namespace Application.Handlers.CommandHandlers
 
             // The message is the same fixed acknowledgement whether or not validation passed;
             // callers must read Status and the per-item details.
-            return new Response<CollectionReportOutput>(response.ResponseObject, response.Status, $"Transaction received successfully. Kindly review status details.");
+            return new Response<CollectionReportOutput>(postNotificationResponse.ResponseObject, postNotificationResponse.Status, $"Transaction received successfully. Kindly review status details.");
         }
     }
 }

@@ -27,15 +27,15 @@ namespace Application.Handlers.QueryHandlers
         }
         public async Task<Response<List<GetPaymentAutomaticForCMBSDto>>> Handle(GetPaymentsAutomaticQuery request, CancellationToken cancellationToken)
         {
-            var pc = await _entityManager.GetPaymentDetailsAutoForCMBS(request, cancellationToken);
-            if (!pc.Succeeded)
+            var payments = await _entityManager.GetPaymentDetailsAutoForCMBS(request, cancellationToken);
+            if (!payments.Succeeded)
             {
                 // On failure the data is dropped and the caller sees only the prefixed message, so
                 // a partial list from the entity manager never reaches the client.
-                return new Response<List<GetPaymentAutomaticForCMBSDto>>(default, false, "Transaction Unsuccessful : " + pc.Message);                
+                return new Response<List<GetPaymentAutomaticForCMBSDto>>(default, false, "Transaction Unsuccessful : " + payments.Message);                
             }
 
-            return new Response<List<GetPaymentAutomaticForCMBSDto>>(pc.Data, true, "Transaction Successful.");
+            return new Response<List<GetPaymentAutomaticForCMBSDto>>(payments.Data, true, "Transaction Successful.");
         }
     }
 
@@ -56,14 +56,14 @@ namespace Application.Handlers.QueryHandlers
         }
         public async Task<Response<OnlinePaymentDetails>> Handle(GenerateOnlineReceiptQuery request, CancellationToken cancellationToken)
         {
-            var pc = await _entityManager.GenerateOnlineReceiptAsync(request, cancellationToken);
-            if (!pc.Succeeded)
+            var receipt = await _entityManager.GenerateOnlineReceiptAsync(request, cancellationToken);
+            if (!receipt.Succeeded)
             {
                 // The failure branch differs from the success branch only in discarding the data.
                 // A failed receipt never carries payment details.
-                return new Response<OnlinePaymentDetails>(default, pc.Succeeded, pc.Message);
+                return new Response<OnlinePaymentDetails>(default, receipt.Succeeded, receipt.Message);
             }
-            return new Response<OnlinePaymentDetails>(pc.Data, pc.Succeeded, pc.Message);
+            return new Response<OnlinePaymentDetails>(receipt.Data, receipt.Succeeded, receipt.Message);
         }
     }
     /// <summary>
@@ -276,12 +276,12 @@ namespace Application.Handlers.QueryHandlers
         }
         public async Task<Response<List<CollectionBankDto>>> Handle(GetAllIGRBanksForInterUseQuery request, CancellationToken cancellationToken)
         {
-            var pc = await _entityManager.GetAllIGRBanksForInterNalUse(request, cancellationToken);
-            if (!pc.Succeeded)
+            var banks = await _entityManager.GetAllIGRBanksForInterNalUse(request, cancellationToken);
+            if (!banks.Succeeded)
             {
-                return new Response<List<CollectionBankDto>>(default, false, "Transaction Unsuccessful : " + pc.Message);
+                return new Response<List<CollectionBankDto>>(default, false, "Transaction Unsuccessful : " + banks.Message);
             }
-            return new Response<List<CollectionBankDto>>(pc.Data, true, "Transaction Successful.");
+            return new Response<List<CollectionBankDto>>(banks.Data, true, "Transaction Successful.");
         }
     }
 
@@ -424,9 +424,9 @@ namespace Application.Handlers.QueryHandlers
         }
         public async Task<Response<List<CollectionRevenueDto>>> Handle(GetAllRevenueByAgencyIdForPaymentsQuery request, CancellationToken cancellationToken)
         {
-            var pc = await _entityManager.GetAllRevenueByAgencyIdForPaymentsAsync(request, cancellationToken);
+            var revenue = await _entityManager.GetAllRevenueByAgencyIdForPaymentsAsync(request, cancellationToken);
             // The entity manager's flag and message are passed through unprefixed.
-            return new Response<List<CollectionRevenueDto>>(pc.Data, pc.Succeeded, pc.Message);
+            return new Response<List<CollectionRevenueDto>>(revenue.Data, revenue.Succeeded, revenue.Message);
         }
     }
 
