@@ -1,7 +1,6 @@
 using Domain.PageAndSort;
 using Application.Dtos;
 using System.Linq.Expressions;
-using System.Text;
 using System.Reflection;
 
 
@@ -27,8 +26,6 @@ public static class OrderWithSortExpression
 
     public static IQueryable<TModel> Paging<TModel>(this IQueryable<TModel> query, int pageSize = 10, int pageNumber = 1) where TModel : class
     {
-        var count = query.Count();
-
         // A non-positive size or page returns the whole query unpaged.
         if (pageSize <= 0 || pageNumber <= 0)
             return query;
@@ -60,19 +57,12 @@ public static class OrderWithSortExpression
             invoices = invoices.OrderBy(x => x.PayerName);
             return invoices;
         }
-        var orderQueryBuilder = new StringBuilder();
 
         // The name is matched against public properties whatever its case; an unknown name
         // falls back to PayerName as well.
         var propertyInfos = typeof(CollectionReportDetails).GetProperty(orderbystring, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
         if (propertyInfos == null)
             return invoices.OrderBy(x => x.PayerName);
-
-
-        orderQueryBuilder.Append($"{propertyInfos.Name}");
-
-
-        var invoiceOrderBy = orderQueryBuilder.ToString();
 
         // Sorting here is always ascending.
         return invoices.OrderByDynamic(propertyInfos.Name, "asc");

@@ -4,7 +4,6 @@ using Application.LogsCleanUp;
 using Dapper;
 using Infrastructure.Shared.DapperHelper;
 using Microsoft.Extensions.Logging;
-using Newtonsoft.Json;
 
 namespace Infrastructure.Persistence.LogsCleanUp;
 
@@ -71,7 +70,6 @@ public  class CleanEventLogs : ICleanEventLogs
              await _dapperFactory.ExecuteAsync(query, parameter, System.Data.CommandType.Text, connectionString);
              messageClass.StatusMessage = "Record deleted successfully";
              messageClass.StatusId = 1;
-            var json = JsonConvert.SerializeObject(messageClass);
         }
         catch (Exception ex)
         {

@@ -74,7 +74,6 @@ namespace Infrastructure.Persistence.Repositories
                     // "0".
                     decimal newCode = 0;
                     string checkIfEmpty = previousId?.AgencyCode;
-                    var requestCode = false;
                     if (previousId != null)
                     {
                         // Walks back by AgencyId until it finds a code that parses as a decimal,
@@ -86,8 +85,6 @@ namespace Infrastructure.Persistence.Repositories
                             if (decimal.TryParse(checkIfEmpty, out newCode))
                             {
                                 newCode++;
-                                requestCode = true;
-
                                 break;
                             }
                             else

@@ -128,14 +128,13 @@ namespace Infrastructure.Persistence.Repositories
         public async Task<Response<List<CollectionSearchResponseDto>>> ReadCollectionUsingSearchAsync(GetCollectionSearchQuery input, CancellationToken cancellationToken)
         {
             var response = new Response<List<CollectionSearchResponseDto>>();
-            var query = new List<CollectionSearchResponseDto>();
 
             //Obtain all the transaction references for the specified customer
             var paymentReferenceList = await GetTransactionReferences(input, cancellationToken);
 
             // Runs after the reference lookup, since the serial numbers are filtered by those
             // references. No cancellation token is passed here, so this query cannot be cancelled.
-            query = await GetSerialNumbers(paymentReferenceList);
+            var query = await GetSerialNumbers(paymentReferenceList);
             if (!query.Any())
             {
                 response.Succeeded = false;

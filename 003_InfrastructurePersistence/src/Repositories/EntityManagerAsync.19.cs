@@ -60,7 +60,7 @@ namespace Infrastructure.Persistence.Repositories
                         {
                             PaymentRefNumber = a.a.PaymentRefNumber,
                             AssessmentNo = a.a.AssessmentNo,
-                            Amount = (decimal)a.a.Amount,
+                            Amount = a.a.Amount,
                             PayerName = a.a.PayerName,
                             PayerAddress = a.a.PayerAddress,
                             RevenueCode = a.a.RevenueCode,
@@ -351,7 +351,6 @@ namespace Infrastructure.Persistence.Repositories
                                     // separators. Changing the order, the trimming or the amount
                                     // format changes the digest that is sent.
                                     var hashOut = HashValuesExtention.CreateSHA512(assessMentNoPlusAutoRegPkey);
-                                    var hashOut1 = JsonConvert.SerializeObject(hashOut);
 
                                     var pmtDate = assDetailsWithoutAssessmentNoDefaultFirstOrDefault.PaymentDate;
                                     // The invariant culture fixes the date as a four-digit year, a
@@ -642,7 +641,6 @@ namespace Infrastructure.Persistence.Repositories
                                 // The hash input is the assessment number, the trimmed pass key
                                 // and the formatted total, in that order.
                                 var hashOut = HashValuesExtention.CreateSHA512(assessMentNoPlusAutoRegPkey);
-                                var hashOut1 = JsonConvert.SerializeObject(hashOut);
 
                                 var pmtDate = assDetailsWithoutAssessmentNoDefaultFirstOrDefault.PaymentDate;
                                 var date1 = pmtDate.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo);

@@ -41,7 +41,7 @@ namespace Infrastructure.Persistence.Repositories
                 // The log entry is written before the response is built; if logging fails, the
                 // failure is swallowed inside InsertMerchantValidationErrors. Status stays false on
                 // this path.
-                var InsertErrorLog = await InsertMerchantValidationErrors(merchantCode, errorDetails.StatusDescription); //Save error
+                await InsertMerchantValidationErrors(merchantCode, errorDetails.StatusDescription); //Save error
                 response.StatusMessage = errorDetails.StatusDescription;
                 response.StatusCode = errorDetails.StatusCode;
 
@@ -52,7 +52,7 @@ namespace Infrastructure.Persistence.Repositories
             // SwitchMerchant repeats the existence check and returns null on any failure,
             // including a race where the merchant is deactivated between the two queries, so
             // Status is false in that case.
-            response.Status = (bool)(responseObject !=null);
+            response.Status = responseObject !=null;
             return response;
         }
 
@@ -112,7 +112,7 @@ namespace Infrastructure.Persistence.Repositories
             {
                 var errorDetails = CollectionErrorCodes.GetErrorCode(ErrorCodeEnum.COL_COLLECTIONPROVINVALID);
 
-                var InsertErrorLog = await InsertProviderValidationErrors(colProviderCode, errorDetails.StatusDescription);//Save error
+                await InsertProviderValidationErrors(colProviderCode, errorDetails.StatusDescription);//Save error
                 response.StatusMessage = errorDetails.StatusDescription;
                 response.StatusCode = errorDetails.StatusCode;
                 return response;

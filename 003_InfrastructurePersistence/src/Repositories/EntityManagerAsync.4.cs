@@ -219,7 +219,7 @@ public partial class EntityManagerAsync : IEntityManager
 
                     break;
                 default:
-                    bc.StatusMessage = (string)$"Unknown Source Id :- {request.SourceId}";
+                    bc.StatusMessage = $"Unknown Source Id :- {request.SourceId}";
                     bc.StatusId = -1;
                     break;
             }
@@ -263,7 +263,7 @@ public partial class EntityManagerAsync : IEntityManager
                             break;
 
                         default:
-                            bc.StatusMessage = (string)$"Unknown Source Id :- {codeResult}";
+                            bc.StatusMessage = $"Unknown Source Id :- {codeResult}";
                             bc.StatusId = -1;
                             break;
                     }
@@ -271,7 +271,7 @@ public partial class EntityManagerAsync : IEntityManager
                 {
                     // codeResult holds the enum's default value after a failed TryParse, so the
                     // message shows that value rather than the text that was sent.
-                    bc.StatusMessage = (string)$"Invalid Collection Provider code - {codeResult}";
+                    bc.StatusMessage = $"Invalid Collection Provider code - {codeResult}";
                     bc.StatusId = -1;
                 }
         }
@@ -316,7 +316,7 @@ public partial class EntityManagerAsync : IEntityManager
                             break;
 
                         default:
-                            msg.StatusMessage = (string)$"Unknown Source Id :- {codeResult}";
+                            msg.StatusMessage = $"Unknown Source Id :- {codeResult}";
                             msg.StatusId = -1;
                             bc.Status = msg.IsSuccessful;
                             bc.StatusMessage = msg.StatusMessage;
@@ -324,7 +324,7 @@ public partial class EntityManagerAsync : IEntityManager
                     }
                 else
                 {
-                    msg.StatusMessage = (string)$"Invalid Collection Provider code - {codeResult}";
+                    msg.StatusMessage = $"Invalid Collection Provider code - {codeResult}";
                     msg.StatusId = -1;
                     bc.Status = msg.IsSuccessful;
                     bc.StatusMessage = msg.StatusMessage;
@@ -361,13 +361,13 @@ public partial class EntityManagerAsync : IEntityManager
                             break;
 
                         default:
-                            bc.StatusMessage = (string)$"Unknown Source Id :- {codeResult}";
+                            bc.StatusMessage = $"Unknown Source Id :- {codeResult}";
                             bc.Status = false;
                             break;
                     }
                 else
                 {
-                    bc.StatusMessage = (string)$"Invalid Collection Provider code - {codeResult}";
+                    bc.StatusMessage = $"Invalid Collection Provider code - {codeResult}";
                     bc.Status = false;
                 }
         }

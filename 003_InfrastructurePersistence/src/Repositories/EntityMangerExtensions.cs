@@ -316,11 +316,8 @@ namespace Infrastructure.Persistence.Repositories
             try
             {
 
-                // This loads the whole channel table into memory, and the result is not used by
-                // the return value.
-                var ertt = context.CollectionMerchantProviderChannels.ToList();
-                var ertt2 = context.CollectionMerchantProviderChannels.FirstOrDefault(x => x.MerchantCode == merchantCode && x.ColProviderCode == providerCode && x.ChannelCode == channelCode);
-                return ertt2 != null && ertt2.IsIcmaReceiptProvided;
+                var merchantProviderChannel = context.CollectionMerchantProviderChannels.FirstOrDefault(x => x.MerchantCode == merchantCode && x.ColProviderCode == providerCode && x.ChannelCode == channelCode);
+                return merchantProviderChannel != null && merchantProviderChannel.IsIcmaReceiptProvided;
             }
             catch (Exception ex)
             {
