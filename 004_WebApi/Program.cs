@@ -16,7 +16,7 @@ var appSettingsSection = builder.Configuration.GetSection("AppSettings");
 builder.Services.AddApplicationLayer();
 builder.Services.AddPersistenceInfrastructure(builder.Configuration);
 builder.Services.Configure<AppSettings>(appSettingsSection);
-builder.Services.AddTransient<IDapper, Dapperr>();
+builder.Services.AddTransient<IDapper, DapperService>();
 builder.Services.AddTransient<IGenericHttpClientHandlerService, GenericHttpClientHandlerService>();
 builder.Services.AddHttpClient();
 builder.Services.AddHangfire(config => config.UseInMemoryStorage());

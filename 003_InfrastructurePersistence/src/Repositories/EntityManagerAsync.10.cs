@@ -19,7 +19,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using static Infrastructure.Persistence.Repositories.EntityMangerExtensions;
+using static Infrastructure.Persistence.Repositories.EntityManagerExtensions;
 
 namespace Infrastructure.Persistence.Repositories
 {

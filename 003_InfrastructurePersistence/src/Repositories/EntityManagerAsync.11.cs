@@ -375,7 +375,7 @@ namespace Infrastructure.Persistence.Repositories
         /// partner. Payments already in the partner's pulled-transaction records are skipped by
         /// PaymentRefNumber.
         /// </summary>
-        public async Task<Response<PaymentsPulledDto>> GetPaymentsForExternalParty1Async(GetPaymentsForExternalPartyQuery request, CancellationToken cancellationToken)
+        public async Task<Response<PaymentsPulledDto>> GetUnpulledPaymentsForExternalPartyAsync(GetPaymentsForExternalPartyQuery request, CancellationToken cancellationToken)
         {
             // The window is widened by a day on each side. For a StartDate on day D and an EndDate
             // on day E, the query covers D-1 at midnight up to, but not including, E+1 at

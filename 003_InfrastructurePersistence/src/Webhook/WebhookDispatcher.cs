@@ -307,7 +307,7 @@ public class WebhookDispatcher : IWebhookDispatcher
         await _context.SaveChangesAsync(cancellationToken);
     }
 
-    private async Task UpdateMessageStatus1Async(WebhookOutbox message, OutboxStatus status, HttpResponseMessage responseMessage = null, CancellationToken cancellationToken = default)
+    private async Task UpdateMessageStatusAsync(WebhookOutbox message, OutboxStatus status, HttpResponseMessage responseMessage = null, CancellationToken cancellationToken = default)
     {
         message.Status = responseMessage != null && responseMessage.IsSuccessStatusCode
                 ? OutboxStatus.Processed

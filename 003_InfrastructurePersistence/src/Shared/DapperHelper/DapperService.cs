@@ -12,11 +12,11 @@ namespace Infrastructure.Shared.DapperHelper
     /// Runs each call on its own SqlConnection. The connectionString argument is the name of a
     /// connection string in the ConnectionStrings section, as DatabaseService resolves it.
     /// </summary>
-    public class Dapperr : IDapper
+    public class DapperService : IDapper
     {
         private readonly IConfiguration _configuration;
 
-        public Dapperr(IConfiguration configuration)
+        public DapperService(IConfiguration configuration)
         {
             _configuration = configuration;
         }

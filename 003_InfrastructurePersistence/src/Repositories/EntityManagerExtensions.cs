@@ -9,7 +9,7 @@ using Infrastructure.Shared.Helpers;
 
 namespace Infrastructure.Persistence.Repositories
 {
-    public static class EntityMangerExtensions
+    public static class EntityManagerExtensions
     {
         /// <summary>
         /// This copies the DTO onto the entity. Blank strings are stored as null. PaymentRefNumber,
